@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Melverix.WeeklyReport3.Common.DateTimeHelper;
+using Melverix.WeeklyReport3.Common;
 
 namespace Melverix.WeeklyReport3.ApiContract
 {

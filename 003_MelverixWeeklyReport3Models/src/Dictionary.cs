@@ -18,5 +18,9 @@ namespace Melverix.WeeklyReport3.Models
         /// </summary>
         [Required, MaxLength(50)]
         public string Key { get; set; }
+        /// <summary>
+        /// 字典项
+        /// </summary>
+        public virtual ICollection<DictionaryItem> DictionaryItem { get; set; }
     }
 }

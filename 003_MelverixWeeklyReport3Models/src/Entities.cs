@@ -37,7 +37,7 @@ namespace Melverix.WeeklyReport3.Models
 
                 // Same construction as the SQL Server branch; only the provider differs, so model
                 // configuration must stay valid on both engines.
-                dbContextOptionsBuilder = dbContextOptionsBuilder.UseMySql(connectionString: ConnectionString);
+                dbContextOptionsBuilder = dbContextOptionsBuilder.UseMySql(ConnectionString, ServerVersion.AutoDetect(ConnectionString));
 
                 return new Entities(dbContextOptionsBuilder.Options);
             }

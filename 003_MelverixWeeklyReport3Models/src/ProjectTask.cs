@@ -20,6 +20,16 @@ namespace Melverix.WeeklyReport3.Models
         [Required]
         public Guid TaskId { get; set; }
         /// <summary>
+        /// 名称
+        /// </summary>
+        [Required, MaxLength(200)]
+        public string Name { get; set; }
+        /// <summary>
+        /// 已删除
+        /// </summary>
+        [Required]
+        public bool Removed { get; set; }
+        /// <summary>
         /// 项目
         /// </summary>
         public virtual Project Project { get; set; }

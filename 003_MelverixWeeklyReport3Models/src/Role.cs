@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 
 namespace Melverix.WeeklyReport3.Models
@@ -12,5 +13,13 @@ namespace Melverix.WeeklyReport3.Models
         /// </summary>
         [Required, MaxLength(100)]
         public string Name { get; set; }
+        /// <summary>
+        /// 角色授权
+        /// </summary>
+        public virtual ICollection<RoleAuthorization> RoleAuthorization { get; set; }
+        /// <summary>
+        /// 角色用户
+        /// </summary>
+        public virtual ICollection<RoleUser> RoleUser { get; set; }
     }
 }

@@ -9,6 +9,10 @@ namespace Melverix.WeeklyReport3.Models
     public class WeeklyReportItem_Task : BaseModel
     {
         /// <summary>
+        /// 任务Id参数名
+        /// </summary>
+        public const string pn_TaskId = "TaskId";
+        /// <summary>
         /// 周报Id
         /// </summary>
         [Required]

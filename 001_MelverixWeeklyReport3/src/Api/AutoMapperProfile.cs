@@ -91,21 +91,21 @@ namespace Melverix.WeeklyReport3.Api
             CreateMap<WeeklyReport, WeeklyReportOutDto>()
                 .ForMember(s => s.OrganizationName, o => o.MapFrom(s => s.Organization == null ? string.Empty : s.Organization.Name))
                 .ForMember(s => s.UserName, o => o.MapFrom(s => s.User == null ? string.Empty : s.User.Name))
-                .ForMember(s => s.AttachedFiles, op => op.Ignore());
+                .ForMember(s => s.AttachedFiles, op => op.MapFrom(s => s.AttachedFiles == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<List<WeeklyReportAttachedFilesItem>>(s.AttachedFiles)));
             // The date-grouped view uses the same name fallbacks as the full output and likewise
-            // leaves AttachedFiles unmapped.
+            // turns the stored AttachedFiles text back into a list.
             CreateMap<WeeklyReport, WeeklyReportGroupByDate>()
                 .ForMember(s => s.OrganizationName, o => o.MapFrom(s => s.Organization == null ? string.Empty : s.Organization.Name))
                 .ForMember(s => s.UserName, o => o.MapFrom(s => s.User == null ? string.Empty : s.User.Name))
-                .ForMember(s => s.AttachedFiles, op => op.Ignore());
+                .ForMember(s => s.AttachedFiles, op => op.MapFrom(s => s.AttachedFiles == null ? null : Newtonsoft.Json.JsonConvert.DeserializeObject<List<WeeklyReportAttachedFilesItem>>(s.AttachedFiles)));
             // The list view has no AttachedFiles override, so it is mapped by name in the usual
             // way.
             CreateMap<WeeklyReport, WeeklyReportInListDto>()
                 .ForMember(s => s.OrganizationName, o => o.MapFrom(s => s.Organization == null ? string.Empty : s.Organization.Name))
                 .ForMember(s => s.UserName, o => o.MapFrom(s => s.User == null ? string.Empty : s.User.Name));
             // Attached files are stored as one JSON string built with Newtonsoft.Json; a null list
-            // stays null rather than becoming the text "null". The output maps ignore
-            // AttachedFiles, so turning that string back into a list happens outside this profile.
+            // stays null rather than becoming the text "null". The output maps above turn that
+            // string back into a list.
             CreateMap<WeeklyReportInDto, WeeklyReport>()
                 .ForMember(s => s.AttachedFiles, op => op.MapFrom(s => s.AttachedFiles == null ? null : Newtonsoft.Json.JsonConvert.SerializeObject(s.AttachedFiles)));
 

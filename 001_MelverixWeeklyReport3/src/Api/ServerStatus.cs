@@ -1,3 +1,5 @@
+using Melverix.WeeklyReport3.Models;
+
 namespace Melverix.WeeklyReport3.Api
 {
     /// <summary>
@@ -8,5 +10,31 @@ namespace Melverix.WeeklyReport3.Api
         internal bool IsReady { get; set; } = true;
         public LicenseInfo LicenseInfo { get; set; }
         internal string StatusMessage { get; set; }
+        internal bool IsLicensedPass { get; set; }
+        internal string LoadLicensedResultMessage { get; set; }
+
+        /// <summary>
+        /// 数据库是否可连接
+        /// </summary>
+        public bool GetDatabaseStatus()
+        {
+            try
+            {
+                using var context = Entities.CreateContext();
+                return context.Database.CanConnect();
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// 后台作业服务状态
+        /// </summary>
+        public string GetJobServiceStatus()
+        {
+            return IsReady ? "有效" : StatusMessage;
+        }
     }
 }

@@ -1,5 +1,4 @@
 using AutoMapper;
-using kIR68a2ni6wGjuV25s;
 using LicenseVerification;
 using log4net;
 using log4net.Config;
@@ -51,7 +50,7 @@ namespace Melverix.WeeklyReport3.Api
             else if (dbEngineName == "mysql")
             {
                 DatabaseSettings.DatabaseEngine = DatabaseEngine.MySql;
-                dbbuilder = new DbContextOptionsBuilder<Entities>().UseMySql(Configuration.GetConnectionString("Default"));
+                dbbuilder = new DbContextOptionsBuilder<Entities>().UseMySql(Configuration.GetConnectionString("Default"), ServerVersion.AutoDetect(Configuration.GetConnectionString("Default")));
             }
             else
             {
@@ -118,6 +117,11 @@ namespace Melverix.WeeklyReport3.Api
             LogService logService = services.GetRequiredService<LogService>();
             var status = services.GetRequiredService<ServerStatus>();
             AppSettings settings = services.GetRequiredService<IOptions<AppSettings>>().Value;
+            // A new database gets its tables from the model.
+            using (var entities = Entities.CreateContext())
+            {
+                entities.Database.EnsureCreated();
+            }
 
             // Created when absent because PhysicalFileProvider throws if its root directory does
             // not exist.

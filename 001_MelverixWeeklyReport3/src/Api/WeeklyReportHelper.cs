@@ -67,7 +67,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<WeeklyReportSpentTimeGroupByUserAndWeek> list)
+        public static DataTable ConvertToDataTable(this List<WeeklyReportSpentTimeGroupByUserAndWeek> list)
         {
             #region 构造 table
             // The columns are built in a first pass over all users so the second pass can index
@@ -139,7 +139,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<WeeklyReportSpentTimeGroupByUser> list)
+        public static DataTable ConvertToDataTable(this List<WeeklyReportSpentTimeGroupByUser> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -208,7 +208,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<UserSpentTime> list)
+        public static DataTable ConvertToDataTable(this List<UserSpentTime> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -277,7 +277,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<DailyWeeklyReportSpentTimeListGroupByUserAndTaskType> list)
+        public static DataTable ConvertToDataTable(this List<DailyWeeklyReportSpentTimeListGroupByUserAndTaskType> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -372,7 +372,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<ProjectSpentTimeByUser> list)
+        public static DataTable ConvertToDataTable(this List<ProjectSpentTimeByUser> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -429,7 +429,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<TaskSpentTimeByUser> list)
+        public static DataTable ConvertToDataTable(this List<TaskSpentTimeByUser> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -484,7 +484,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<UserSpentTimeGroupByProject> list)
+        public static DataTable ConvertToDataTable(this List<UserSpentTimeGroupByProject> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -540,7 +540,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<OrganizationSpentTimeGroupByProject> list)
+        public static DataTable ConvertToDataTable(this List<OrganizationSpentTimeGroupByProject> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -592,7 +592,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<MonthlySpentTimeGroupByProject> list)
+        public static DataTable ConvertToDataTable(this List<MonthlySpentTimeGroupByProject> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -650,7 +650,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<MonthlySpentTime> list)
+        public static DataTable ConvertToDataTable(this List<MonthlySpentTime> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -692,7 +692,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<MonthlySpentTimeGroupByTask> list)
+        public static DataTable ConvertToDataTable(this List<MonthlySpentTimeGroupByTask> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -751,7 +751,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<OrganizationSpentTimeGroupByTask> list)
+        public static DataTable ConvertToDataTable(this List<OrganizationSpentTimeGroupByTask> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -785,7 +785,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<UserSpentTimeGroupByTask> list)
+        public static DataTable ConvertToDataTable(this List<UserSpentTimeGroupByTask> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -822,7 +822,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<ProjectSpentTime> list)
+        public static DataTable ConvertToDataTable(this List<ProjectSpentTime> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();
@@ -874,7 +874,7 @@ namespace Melverix.WeeklyReport3.Api
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static DataTable ConvertToDataTable(List<TaskSpentTime> list)
+        public static DataTable ConvertToDataTable(this List<TaskSpentTime> list)
         {
             #region 构造 table
             DataTable dataTable = new DataTable();

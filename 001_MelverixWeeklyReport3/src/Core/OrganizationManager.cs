@@ -1,10 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using Melverix.WeeklyReport3.ApiContract;
-using Melverix.WeeklyReport3.ApiContract.SystemAdministration;
 using Melverix.WeeklyReport3.Common;
-using Melverix.WeeklyReport3.Core.Model;
 using Melverix.WeeklyReport3.Models;
-using Melverix.WeeklyReport3.Models.SystemAdministration;
 using Microsoft.Extensions.Options;
 using System;
 using System.Collections.Generic;
@@ -64,7 +61,7 @@ namespace Melverix.WeeklyReport3.Core
         {
             // This runs the synchronous query on a thread-pool thread; the result is the same as
             // GetRootOrganizationByDomain.
-            return await Task.Run(() => this.GetRootOrganizationByDomain(domainId));
+            return await System.Threading.Tasks.Task.Run(() => this.GetRootOrganizationByDomain(domainId));
         }
 
         /// <summary>

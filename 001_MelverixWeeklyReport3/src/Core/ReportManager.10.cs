@@ -31,7 +31,7 @@ namespace Melverix.WeeklyReport3.Core
             if (!args.Parameters.IsNullOrEmpty("endDate"))
             {
                 var text = args.Parameters.GetValue("endDate");
-                endDate = DateTime.Parse(text + "23:59:59");
+                endDate = DateTime.Parse(text + " 23:59:59");
             }
 
 
@@ -107,8 +107,8 @@ namespace Melverix.WeeklyReport3.Core
                    && m.OrganizationId == item.OrganizationId)
                    .Select(m => new UserSpentTimeGroupByProject_Task()
                    {
-                       TaskId = m.TaskId,
-                       TaskName = m.TaskName,
+                       Id = m.TaskId,
+                       Name = m.TaskName,
                        SpentTime = m.SpentTime,
                    }).ToList();
 

@@ -88,8 +88,8 @@ namespace Melverix.WeeklyReport3.Core {
             foreach (var item in organizationGroup2) {
                 item.Task = xxxx.Where(m => m.organizationId == item.OrganizationId)
                     .Select(m => new OrganizationSpentTimeGroupByProject_Task {
-                        TaskId = m.taskId,
-                        TaskName = m.taskName,
+                        Id = m.taskId,
+                        Name = m.taskName,
                         SpentTime = m.spentTime,
                     }).ToList();
                 // A department's total is the sum of its per-task totals, e.g. tasks of 3.5 and 4

@@ -166,5 +166,64 @@ namespace Melverix.WeeklyReport3.Core
             returnResult.Data = spentTimes;
             return new NormalResult<GetListDataResult<MonthlySpentTimeGroupByProject>>() { Data = returnResult };
         }
+    
+        /// <summary>
+        /// Monthly totals over all projects, with the filters of GetMonthlySpentTimeReport2.
+        /// </summary>
+        internal NormalResult<GetListDataResult<MonthlySpentTime>> GetMonthlySpentTimes(GetListDataArgs request)
+        {
+            var domainId = request.Parameters.GetGuidValue("domainId");
+
+            var results = dbContext.WeeklyReportItem_Project.AsNoTracking().Where(a => a.DomainId == domainId && a.SpentTime.HasValue == true);
+
+            if (!(request.Parameters.IsNullOrEmpty("startYear") || request.Parameters.IsNullOrEmpty("startMonth") || request.Parameters.IsNullOrEmpty("endYear") || request.Parameters.IsNullOrEmpty("endMonth")))
+            {
+                GetMonthRange(request, out DateTime startDate, out DateTime endDate);
+                results = results.Where(a => a.Date >= startDate && a.Date <= endDate);
+            }
+
+            if (!request.Parameters.IsNullOrEmpty("projectId"))
+            {
+                var projectId = request.Parameters.GetGuidValue("projectId");
+                results = results.Where(a => a.ProjectId == projectId);
+            }
+
+            if (!request.Parameters.IsNullOrEmpty("userId"))
+            {
+                var userId = request.Parameters.GetGuidValue("userId");
+                results = results.Where(a => a.WeeklyReport.UserId == userId);
+            }
+
+            var months = results.GroupBy(a => new { a.Year, a.Month })
+                .OrderBy(a => a.Key.Year).ThenBy(a => a.Key.Month)
+                .Select(a => new MonthlySpentTime { Year = a.Key.Year, Month = a.Key.Month, SpentTime = a.Sum(b => b.SpentTime.Value) })
+                .ToList();
+            return ToMonthlySpentTimeResult(request, months);
+        }
+
+        /// <summary>
+        /// The first day of the start month and the last second of the end month.
+        /// </summary>
+        private static void GetMonthRange(GetListDataArgs request, out DateTime startDate, out DateTime endDate)
+        {
+            var startYear = request.Parameters.GetIntValue("startYear");
+            var startMonth = request.Parameters.GetIntValue("startMonth");
+            var endYear = request.Parameters.GetIntValue("endYear");
+            var endMonth = request.Parameters.GetIntValue("endMonth");
+            startDate = new DateTime(startYear, startMonth, 1);
+            endDate = new DateTime(endYear, endMonth, DateTime.DaysInMonth(endYear, endMonth), 23, 59, 59);
+        }
+
+        /// <summary>
+        /// All months come back on one page; the total is the number of months.
+        /// </summary>
+        private static NormalResult<GetListDataResult<MonthlySpentTime>> ToMonthlySpentTimeResult(GetListDataArgs request, List<MonthlySpentTime> months)
+        {
+            var returnResult = new GetListDataResult<MonthlySpentTime>();
+            returnResult.PagingInfo = new ResultPagingInfo(request.PagingInfo);
+            returnResult.PagingInfo.UpdateTotalCount(months.Count);
+            returnResult.Data = months;
+            return new NormalResult<GetListDataResult<MonthlySpentTime>>() { Data = returnResult };
+        }
     }
 }

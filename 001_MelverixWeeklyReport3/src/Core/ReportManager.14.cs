@@ -48,5 +48,33 @@ namespace Melverix.WeeklyReport3.Core
                 Data = data
             };
         }
+    
+        internal NormalResult<ProjectReportData> GetProjectReport(ParametersContainer p)
+        {
+            // The project counterpart of GetTaskReport: total recorded hours of one project,
+            // with optional date bounds.
+            if (p.IsNullOrEmpty("projectId"))
+            {
+                return new NormalResult<ProjectReportData>("projectId不能为空");
+            }
+            var projectId = p.GetGuidValue("projectId");
+            IQueryable<WeeklyReportItem_Project> query = dbContext.WeeklyReportItem_Project.AsNoTracking().Where(x => x.SpentTime != null && x.ProjectId == projectId);
+            if (!p.IsNullOrEmpty("startDate"))
+            {
+                var startDate = DateTime.Parse(p.GetValue("startDate"));
+                query = query.Where(x => x.Date >= startDate);
+            }
+            if (!p.IsNullOrEmpty("endDate"))
+            {
+                var endDate = DateTime.Parse(p.GetValue("endDate") + " 23:59:59");
+                query = query.Where(x => x.Date <= endDate);
+            }
+            var data = new ProjectReportData();
+            data.SpentTime = query.Sum(x => x.SpentTime).Value;
+            return new NormalResult<ProjectReportData>
+            {
+                Data = data
+            };
+        }
     }
 }

@@ -140,5 +140,37 @@ namespace Melverix.WeeklyReport3.Core
                 Data = result
             };
         }
+    
+        /// <summary>
+        /// Monthly totals over all tasks, with the filters of GetMonthlySpentTimeReport.
+        /// </summary>
+        internal NormalResult<GetListDataResult<MonthlySpentTime>> GetMonthlySpentTimes2(GetListDataArgs a)
+        {
+            Guid domainId = a.Parameters.GetGuidValue(UIConfig.pn_DomainId);
+
+            IQueryable<WeeklyReportItem_Task> query = dbContext.WeeklyReportItem_Task.AsNoTracking().Where(p => p.DomainId == domainId && p.SpentTime != null);
+            if (!a.Parameters.IsNullOrEmpty("StartYear") && !a.Parameters.IsNullOrEmpty("StartMonth") && !a.Parameters.IsNullOrEmpty("EndYear") && !a.Parameters.IsNullOrEmpty("EndMonth"))
+            {
+                GetMonthRange(a, out DateTime startDate, out DateTime endDate);
+                query = query.Where(p => p.Date >= startDate && p.Date <= endDate);
+            }
+
+            if (!a.Parameters.IsNullOrEmpty(WeeklyReportItem_Task.pn_TaskId))
+            {
+                Guid taskId = a.Parameters.GetGuidValue(WeeklyReportItem_Task.pn_TaskId);
+                query = query.Where(p => p.TaskId == taskId);
+            }
+            if (!a.Parameters.IsNullOrEmpty("UserId"))
+            {
+                Guid userId = a.Parameters.GetGuidValue("UserId");
+                query = query.Where(p => p.WeeklyReport.UserId == userId);
+            }
+
+            var months = query.GroupBy(p => new { p.Year, p.Month })
+                .OrderBy(p => p.Key.Year).ThenBy(p => p.Key.Month)
+                .Select(p => new MonthlySpentTime { Year = p.Key.Year, Month = p.Key.Month, SpentTime = p.Sum(q => q.SpentTime.Value) })
+                .ToList();
+            return ToMonthlySpentTimeResult(a, months);
+        }
     }
 }

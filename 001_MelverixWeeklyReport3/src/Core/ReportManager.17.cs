@@ -84,5 +84,52 @@ namespace Melverix.WeeklyReport3.Core
 
             return new NormalResult<GetListDataResult<OrganizationSpentTimeGroupByTask>>() { Data = result };
         }
+    
+        /// <summary>
+        /// Each user's and organization's hours on one task. Answers with an error result when
+        /// taskId is missing. The date bounds are optional.
+        /// </summary>
+        internal NormalResult<GetListDataResult<UserSpentTimeGroupByTask>> GetUserSpentTimeGroupByTask(GetListDataArgs a)
+        {
+            if (a.Parameters.IsNullOrEmpty("taskId"))
+            {
+                return new NormalResult<GetListDataResult<UserSpentTimeGroupByTask>>("taskId不能为空");
+            }
+
+            var taskId = a.Parameters.GetGuidValue("taskId");
+            var ts = dbContext.WeeklyReportItem_Task.AsNoTracking().Where(t => t.SpentTime.HasValue && t.TaskId == taskId);
+            if (!a.Parameters.IsNullOrEmpty("startDate"))
+            {
+                var startDate = DateTime.Parse(a.Parameters.GetValue("startDate"));
+                ts = ts.Where(t => t.Date >= startDate);
+            }
+            if (!a.Parameters.IsNullOrEmpty("endDate"))
+            {
+                var endDate = DateTime.Parse(a.Parameters.GetValue("endDate") + " 23:59:59");
+                ts = ts.Where(t => t.Date <= endDate);
+            }
+
+            var groups = ts.GroupBy(t => new
+            {
+                t.WeeklyReport.UserId,
+                UserName = t.WeeklyReport.User.Name,
+                t.WeeklyReport.OrganizationId,
+                OrganizationName = t.WeeklyReport.Organization.Name
+            }).Select(t => new UserSpentTimeGroupByTask
+            {
+                UserId = t.Key.UserId,
+                UserName = t.Key.UserName,
+                OrganizationId = t.Key.OrganizationId,
+                OrganizationName = t.Key.OrganizationName,
+                SpentTime = t.Sum(c => c.SpentTime.Value)
+            });
+
+            var result = new GetListDataResult<UserSpentTimeGroupByTask>();
+            result.PagingInfo = new ResultPagingInfo(a.PagingInfo);
+            result.PagingInfo.UpdateTotalCount(groups.Count());
+            result.Data = groups.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize).ToList();
+
+            return new NormalResult<GetListDataResult<UserSpentTimeGroupByTask>>() { Data = result };
+        }
     }
 }

@@ -12,9 +12,32 @@ namespace Melverix.WeeklyReport3.Core
     {
         private List<WeeklyReportSpentTime> ToSpentTimes(List<WeeklyReport> reports)
         {
-            // Every report maps to one summary with the same fixed label; the report's own fields
-            // are not read.
-            var spentTimes = reports.Select(r => new WeeklyReportSpentTime("知识生产")).ToList();
+            // One entry per report: its user, its Monday, the week's project total, and its hours
+            // summed per task and per project.
+            var spentTimes = reports.Select(r => new WeeklyReportSpentTime
+            {
+                UserId = r.UserId,
+                UserName = r.User?.Name,
+                Monday = r.Monday,
+                WeeklyReportItem_Project_SpentTime = r.WeeklyReportItem_Project_SpentTime,
+                WeeklyReportSpentTime_Task = r.WeeklyReportItem_Task.Where(t => t.SpentTime.HasValue)
+                    .GroupBy(t => new { t.TaskId, TaskName = t.Task?.Name })
+                    .Select(g => new WeeklyReportSpentTime_Task
+                    {
+                        TaskId = g.Key.TaskId,
+                        TaskName = g.Key.TaskName,
+                        SpentTime = g.Sum(t => t.SpentTime.Value),
+                        Content = string.Join(Environment.NewLine, g.Select(t => t.Content).Where(c => !string.IsNullOrEmpty(c)))
+                    }).ToList(),
+                WeeklyReportSpentTime_Project = r.WeeklyReportItem_Project.Where(p => p.SpentTime.HasValue)
+                    .GroupBy(p => new { p.ProjectId, ProjectName = p.Project?.Name })
+                    .Select(g => new WeeklyReportSpentTime_Project
+                    {
+                        ProjectId = g.Key.ProjectId,
+                        ProjectName = g.Key.ProjectName,
+                        SpentTime = g.Sum(p => p.SpentTime.Value)
+                    }).ToList()
+            }).ToList();
             return spentTimes;
         }
 
@@ -40,7 +63,7 @@ namespace Melverix.WeeklyReport3.Core
             }
 
 
-            var users = userManager.FindUsersOfOrganizations(args);
+            var users = userManager.GetUserList(args);
             if (!users.Successful)
             {
                 return new NormalResult<GetListDataResult<DailyWeeklyReportSpentTimeListGroupByUserAndTaskType>>(users

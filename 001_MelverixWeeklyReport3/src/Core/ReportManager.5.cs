@@ -19,28 +19,6 @@ namespace Melverix.WeeklyReport3.Core
         /// </summary>
         internal NormalResult<List<UserWeeklyReportStatus>> GetUserWeeklyReportStatuses(ParametersContainer parameters)
         {
-            #region 周报数据跨度超过60天时清空
-            // Fewer than three reports are never purged. With more, the whole table is deleted
-            // once the earliest and latest Monday are over 60 days apart, e.g. Mondays 1 Jan and 5
-            // Mar span 64 days.
-            if (dbContext.WeeklyReport.Count() > 2)
-            {
-                var firstItem = dbContext.WeeklyReport.OrderBy(a => a.Monday).FirstOrDefault();
-                if (firstItem != null)
-                {
-                    var lastItem = dbContext.WeeklyReport.OrderByDescending(a => a.Monday).FirstOrDefault();
-                    var days = (lastItem.Monday - firstItem.Monday).TotalDays;
-                    if (days > 60)
-                    {
-                        // This runs before parameter validation, so even a request rejected below
-                        // still clears the table.
-                        dbContext.WeeklyReport.RemoveRange(dbContext.WeeklyReport);
-                        dbContext.SaveChanges();
-                    }
-                }
-            }
-            #endregion
-
             #region 用户数据
             if (parameters.IsNullOrEmpty("year"))
             {
@@ -58,7 +36,7 @@ namespace Melverix.WeeklyReport3.Core
             userArgs.PagingInfo.PageSize = 1000;
             userArgs.Parameters = parameters;
 
-            var getUserResult = userManager.GetList(userArgs);
+            var getUserResult = userManager.GetUserList(userArgs);
 
             if (!getUserResult.Successful)
             {

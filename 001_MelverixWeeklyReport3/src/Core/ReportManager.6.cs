@@ -153,7 +153,7 @@ namespace Melverix.WeeklyReport3.Core
                     {
                         TaskId = t.Key.TaskId,
                         TaskName = t.Key.TaskName,
-                        SpentTimePrecent = t.Sum(t => t.SpentTimePrecent)
+                        SpentTime = t.Sum(t => t.SpentTime)
                     }).ToList();
 
 
@@ -165,16 +165,16 @@ namespace Melverix.WeeklyReport3.Core
                     {
                         ProjectId = t.Key.ProjectId,
                         ProjectName = t.Key.ProjectName,
-                        SpentTimePrecent = t.Sum(t => t.SpentTimePrecent)
+                        SpentTime = t.Sum(t => t.SpentTime)
                     }).ToList();
 
                 weeklyReportSpentTimeGroupByUser.TotalTaskSpentTime
                     = weeklyReportSpentTimeGroupByUser.WeeklyReportSpentTime_Task
-                    .Sum(t => t.SpentTimePrecent);
+                    .Sum(t => t.SpentTime);
 
                 weeklyReportSpentTimeGroupByUser.TotalProjectTime
                     = weeklyReportSpentTimeGroupByUser.WeeklyReportSpentTime_Project
-                    .Sum(t => t.SpentTimePrecent);
+                    .Sum(t => t.SpentTime);
 
                 weeklyReportSpentTimeGroupByUser.TotalSpentTime
                     = weeklyReportSpentTimeGroupByUser.TotalTaskSpentTime

@@ -23,7 +23,7 @@ namespace Melverix.WeeklyReport3.Core
             }
 
             // 获取用户
-            NormalResult<GetListDataResult<User>> users_2 = userManager.GetUsersMatchingArgs(a);
+            NormalResult<GetListDataResult<User>> users_2 = userManager.GetUserList(a);
             // If the user lookup fails, its message is returned unchanged and no report is built.
             if (users_2.Successful == false)
             {
@@ -82,7 +82,7 @@ namespace Melverix.WeeklyReport3.Core
 
             // 查询出来的任务列表
             var taskList = users
-                .Join(t, a => a.Id, b => b.WeeklyReport.CreateUserId, (a, b) => new { user = a, task = b })
+                .Join(t, a => a.Id, b => b.WeeklyReport.UserId, (a, b) => new { user = a, task = b })
                 .GroupBy(a => new { userId = a.user.Id, TaskId = a.task.Task.Id, TaskName = a.task.Task.Name }, a => a.task)
                 .Select(a => new
                 {
@@ -131,7 +131,7 @@ namespace Melverix.WeeklyReport3.Core
 
             // 查询出来的项目列表
             var projectList = users
-                  .Join(p, a => a.Id, b => b.WeeklyReport.CreateUserId, (a, b) => new { user = a, project = b })
+                  .Join(p, a => a.Id, b => b.WeeklyReport.UserId, (a, b) => new { user = a, project = b })
                   .GroupBy(a => new { userId = a.user.Id, ProjectId = a.project.Project.Id, ProjectName = a.project.Project.Name }, a => a.project)
                   .Select(a => new
                   {

@@ -40,22 +40,6 @@ namespace Melverix.WeeklyReport3.Core
         internal NormalResult<WeeklyReportSpentTime> GetWeeklyReportSpentTime(GetWeeklyReportByUserArgs args)
         {
             List<Models.WeeklyReport> l;
-            //删除索引前已保存的周报数据
-            if (dbContext.WeeklyReport.Count() > 2)
-            {
-                var weekonday = dbContext.WeeklyReport.OrderBy(p => p.Monday).FirstOrDefault();
-                if (weekonday != null)
-                {
-                    var currentmonday = dbContext.WeeklyReport.OrderByDescending(p => p.Monday).FirstOrDefault();
-                    if ((currentmonday.Monday - weekonday.Monday).TotalDays > 60)
-                    {
-                        dbContext.WeeklyReport.RemoveRange(dbContext.WeeklyReport);
-                        dbContext.SaveChanges();
-                    }
-                }
-
-            }
-
             //包含连接的机构表
             var query = dbContext.WeeklyReport.Include(p => p.Organization)
                 //包含连接的用户表

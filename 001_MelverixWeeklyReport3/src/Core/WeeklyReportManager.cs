@@ -29,7 +29,6 @@ namespace Melverix.WeeklyReport3.Core
         private readonly AppSettings _settings;
         private readonly Entities _entities;
         private readonly UserManager _userManager;
-        private Guid _defaultDomainId = Guid.Parse("47573506-5130-435D-9F57-C89A30874B30");
 
         internal NormalResult<WeeklyReport> GetWeeklyReportById(Guid id)
         {
@@ -48,11 +47,6 @@ namespace Melverix.WeeklyReport3.Core
 
         internal NormalResult<Guid> SaveWeeklyReport(WeeklyReport weeklyReport)
         {
-            var maxMondayReport = _entities.WeeklyReport.OrderBy(c => c.Monday)
-                .FirstOrDefault();
-            if (maxMondayReport != null && DateTime.Now - maxMondayReport.Monday > TimeSpan.FromDays(30))
-                return new NormalResult<Guid>("该周周报已无法修改");
-            weeklyReport.DomainId = _defaultDomainId;
             if (weeklyReport.Id == Guid.Empty ||
                 !_entities.WeeklyReport.Any(c => c.Id == weeklyReport.Id))
             {
@@ -192,21 +186,6 @@ namespace Melverix.WeeklyReport3.Core
 
         internal NormalResult<WeeklyReport> GetWeeklyReportByUser(GetWeeklyReportByUserArgs args)
         {
-            if (_entities.WeeklyReport.Count() > 2)
-            {
-                var min = _entities.WeeklyReport.OrderBy(c => c.Monday).FirstOrDefault();
-                if (min != null)
-                {
-                    var max = _entities.WeeklyReport.OrderByDescending(c => c.Monday).FirstOrDefault();
-                    if ((max.Monday - min.Monday).TotalDays > 60)
-                    {
-                        _entities.WeeklyReport.RemoveRange(_entities.WeeklyReport);
-                        _entities.SaveChanges();
-
-                    }
-                }
-            }
-
             var entity = _entities.WeeklyReport.Include(c => c.Organization)
                     .Include(c => c.User).ThenInclude(c => c.Organization)
                     .Include(c => c.WeeklyReportItem_Task).ThenInclude(c => c.Task)
@@ -223,24 +202,12 @@ namespace Melverix.WeeklyReport3.Core
 
         internal NormalResult<GetListDataResult<WeeklyReport>> GetWeeklyReportList(GetListDataArgs args)
         {
-            if (_entities.WeeklyReport.Count() > 2)
-            {
-                var min = _entities.WeeklyReport.OrderBy(c => c.Monday).FirstOrDefault();
-                if (min != null)
-                {
-                    var max = _entities.WeeklyReport.OrderByDescending(c => c.Monday).FirstOrDefault();
-                    if ((max.Monday - min.Monday).TotalDays > 60)
-                    {
-                        _entities.WeeklyReport.RemoveRange(_entities.WeeklyReport);
-                        _entities.SaveChanges();
-                    }
-                }
-            }
-
-
             var result = new GetListDataResult<WeeklyReport>();
 
-            var query = _entities.WeeklyReport.Where(c => c.DomainId == _defaultDomainId)
+            if (args.Parameters.IsNullOrEmpty("domainId"))
+                return new NormalResult<GetListDataResult<WeeklyReport>>("缺少domainId参数");
+            var domainId = args.Parameters.GetGuidValue("domainId");
+            var query = _entities.WeeklyReport.Where(c => c.DomainId == domainId)
                 .Include(c => c.Organization)
                 .Include(c => c.User).ThenInclude(c => c.Organization)
                 .AsNoTracking();
@@ -345,7 +312,7 @@ namespace Melverix.WeeklyReport3.Core
 
         internal NormalResult ExecuteCustomSql(Guid userId)
         {
-            _entities.Database.ExecuteSqlCommand("DELETE WeeklyReport WHERE UserId = {0}", userId);
+            _entities.Database.ExecuteSqlRaw("DELETE WeeklyReport WHERE UserId = {0}", userId);
             return new NormalResult();
         }
     }

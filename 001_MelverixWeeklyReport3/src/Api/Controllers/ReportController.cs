@@ -3,7 +3,6 @@ using Melverix.WeeklyReport3.ApiContract;
 using Melverix.WeeklyReport3.Core;
 using System.Collections.Generic;
 using Microsoft.AspNetCore.Mvc;
-using Melverix.WeeklyReport3.Api.Extensions;
 using System.Data.Common;
 
 namespace Melverix.WeeklyReport3.Api.Controllers

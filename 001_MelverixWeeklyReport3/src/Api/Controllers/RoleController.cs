@@ -162,7 +162,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         [HttpPost("RemoveUserFormRole")]
         public NormalResult RemoveUserFormRole(Guid roleId, Guid userId)
         {
-            return _roleManager.RemoveUserFormRole(roleId, userId);
+            return _roleManager.RemoveUserFromRole(roleId, userId);
         }
     }
 }

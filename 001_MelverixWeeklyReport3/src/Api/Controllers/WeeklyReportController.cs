@@ -94,6 +94,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         [HttpPost("GetWeeklyReportList")]
         public NormalResult<GetListDataResult<WeeklyReportInListDto>> GetWeeklyReportList(GetListDataArgs args)
         {
+            args.Parameters.Add(nameof(BaseModel.DomainId), UserContext.User.DomainId);
             var result = _weeklyReportManager.GetWeeklyReportList(args);
 
             if (result.Successful)

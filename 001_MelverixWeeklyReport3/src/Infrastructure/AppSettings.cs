@@ -1,0 +1,21 @@
+namespace Melverix.WeeklyReport3.Infrastructure
+{
+    /// <summary>
+    /// 配置节 "WeeklyReport"
+    /// </summary>
+    public class AppSettings
+    {
+        public EnvironmentSettings Environment { get; set; } = new EnvironmentSettings();
+    }
+
+    /// <summary>
+    /// 运行环境
+    /// </summary>
+    public class EnvironmentSettings
+    {
+        /// <summary>
+        /// 网站地址
+        /// </summary>
+        public string WebAddress { get; set; }
+    }
+}
