@@ -52,7 +52,7 @@ namespace Melverix.WeeklyReport3.Tests
         [Fact]
         public void ProtectedEndpointNeedsAValidTokenAndLogoutEndsIt()
         {
-            Assert.True((bool)api.Post("/api/Task/GetTaskList")["successful"]);
+            api.Data("/api/Task/GetTaskList");
             Assert.False((bool)api.Post("/api/Task/GetTaskList", null, null)["successful"]);
             Assert.False((bool)api.Post("/api/Task/GetTaskList", null, "no-such-token")["successful"]);
 

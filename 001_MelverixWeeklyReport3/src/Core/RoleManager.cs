@@ -372,7 +372,7 @@ namespace Melverix.WeeklyReport3.Core
                     }
                     // The membership takes the domainId passed in by the caller, not the role's
                     // own DomainId.
-                    role.RoleUser.Add(new RoleUser()
+                    _entities.RoleUser.Add(new RoleUser()
                     {
                         DomainId = domainId,
                         UserId = userId,
