@@ -81,7 +81,7 @@ namespace Melverix.WeeklyReport3.Core
         /// </summary>
         internal NormalResult RemoveProject(Guid id)
         {
-            return SetRemoved(_entities.Project.FirstOrDefault(p => p.Id == id), true);
+            return Change(_entities.Project.FirstOrDefault(p => p.Id == id), p => p.Removed = true);
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Melverix.WeeklyReport3.Core
         /// </summary>
         internal NormalResult RestoreProject(Guid id)
         {
-            return SetRemoved(_entities.Project.FirstOrDefault(p => p.Id == id), false);
+            return Change(_entities.Project.FirstOrDefault(p => p.Id == id), p => p.Removed = false);
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace Melverix.WeeklyReport3.Core
         /// </summary>
         internal NormalResult RemoveProjectTask(Guid id)
         {
-            return SetRemoved(_entities.ProjectTask.FirstOrDefault(p => p.Id == id), true);
+            return Change(_entities.ProjectTask.FirstOrDefault(p => p.Id == id), p => p.Removed = true);
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace Melverix.WeeklyReport3.Core
         /// </summary>
         internal NormalResult RestoreProjectTask(Guid id)
         {
-            return SetRemoved(_entities.ProjectTask.FirstOrDefault(p => p.Id == id), false);
+            return Change(_entities.ProjectTask.FirstOrDefault(p => p.Id == id), p => p.Removed = false);
         }
 
         /// <summary>
@@ -289,11 +289,14 @@ namespace Melverix.WeeklyReport3.Core
             return !args.Parameters.IsNullOrEmpty("includeDeleted") && args.Parameters.GetBoolValue("includeDeleted");
         }
 
-        private NormalResult SetRemoved(dynamic target, bool removed)
+        /// <summary>
+        /// 修改并保存一条数据；Id不存在时同样返回成功
+        /// </summary>
+        private NormalResult Change<T>(T target, Action<T> change) where T : class
         {
             if (target != null)
             {
-                target.Removed = removed;
+                change(target);
                 _entities.SaveChanges();
             }
             return new NormalResult();
