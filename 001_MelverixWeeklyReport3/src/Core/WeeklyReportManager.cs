@@ -204,8 +204,6 @@ namespace Melverix.WeeklyReport3.Core
         {
             var result = new GetListDataResult<WeeklyReport>();
 
-            if (args.Parameters.IsNullOrEmpty("domainId"))
-                return new NormalResult<GetListDataResult<WeeklyReport>>("缺少domainId参数");
             var domainId = args.Parameters.GetGuidValue("domainId");
             var query = _entities.WeeklyReport.Where(c => c.DomainId == domainId)
                 .Include(c => c.Organization)
