@@ -12,6 +12,8 @@ if ! mysqladmin ping --silent 2>/dev/null; then
   for _ in $(seq 1 60); do mysqladmin ping --silent 2>/dev/null && break; sleep 1; done
 fi
 mysql -uroot <<'SQL'
+-- MariaDB's split-materialized plan applies a paged derived table's LIMIT/OFFSET per joined group, which breaks the monthly lists after page 1.
+SET GLOBAL optimizer_switch='split_materialized=off';
 CREATE DATABASE IF NOT EXISTS weeklyreport CHARACTER SET utf8mb4;
 CREATE USER IF NOT EXISTS 'weeklyreport'@'localhost' IDENTIFIED BY 'weeklyreport';
 CREATE USER IF NOT EXISTS 'weeklyreport'@'127.0.0.1' IDENTIFIED BY 'weeklyreport';

@@ -28,8 +28,11 @@ namespace Melverix.WeeklyReport3.Tests
             api.Data("/api/Organization/UpdateOrganization", new { id = childId, parentId = rootId, name = "研发中心", numericalOrder = 2 });
             Assert.Equal("研发中心", (string)api.Data("/api/Organization/GetOrganization?id=" + childId)["name"]);
 
-            var tree = api.Data("/api/Organization/GetOrganizationTree");
-            Assert.Contains(tree.Single()["children"], c => (string)c["lable"] == "研发中心");
+            api.Data("/api/Organization/CreateOrganization", new { parentId = childId, name = "测试组" });
+            var grandChildId = (string)api.Data("/api/Organization/GetOrganizationList", new { parameters = new { parentId = childId, keyword = "测试组" } })["data"].Single()["id"];
+            api.Data("/api/Organization/RemoveOrganization?id=" + grandChildId);
+            var tree = api.Data("/api/Organization/GetOrganizationTree?includeRemoved=true");
+            Assert.Contains(tree.Single()["children"].Single(c => (string)c["lable"] == "研发中心")["children"], g => (string)g["lable"] == "测试组");
 
             Assert.Equal("根节点组织不能删除", (string)api.Post("/api/Organization/RemoveOrganization?id=" + rootId)["message"]);
             api.Data("/api/Organization/RemoveOrganization?id=" + childId);

@@ -36,6 +36,12 @@ namespace Melverix.WeeklyReport3.Tests
             return string.Join(" ", item["monthList"].Select(m => m["month"] + ":" + m["spentTime"]));
         }
 
+        private void SecondPageHasItsHours(string path, string key)
+        {
+            var second = api.Data("/api/Report/" + path, new { parameters = Months2024, pagingInfo = new { currentPage = 2, pageSize = 1 } })["data"].Single();
+            Assert.Equal((float)Item(path, Months2024, key, (string)second[key])["spentTime"], (float)second["spentTime"]);
+        }
+
         private void Failed(string path, object parameters)
         {
             Assert.False((bool)api.Post("/api/Report/" + path, new { parameters })["successful"]);
@@ -103,6 +109,7 @@ namespace Melverix.WeeklyReport3.Tests
         {
             Assert.Equal("1:5 2:4 3:0", Months(Item("GetMonthlySpentTimeListGroupByProject", Months2024, "projectId", data.ProjectOne)));
             Assert.Equal("1:0 2:0 3:1", Months(Item("GetMonthlySpentTimeListGroupByProject", Months2024, "projectId", data.ProjectTwo)));
+            SecondPageHasItsHours("GetMonthlySpentTimeListGroupByProject", "projectId");
             Assert.Equal("5", (string)Item("GetMonthlySpentTimeDataTableGroupByProject", Months2024, "项目Id", data.ProjectOne)["2024年1月"]);
 
             var all = List("GetMonthlySpentTimeDataTableGroupByAllProject", Months2024).Single();
@@ -132,6 +139,7 @@ namespace Melverix.WeeklyReport3.Tests
         public void MonthlySpentTimeGroupedByTaskListAndTables()
         {
             Assert.Equal("1:7 2:0 3:5", Months(Item("GetMonthlySpentTimeListGroupByTask", Months2024, "taskId", data.Develop)));
+            SecondPageHasItsHours("GetMonthlySpentTimeListGroupByTask", "taskId");
             Assert.Equal("6", (string)Item("GetMonthlySpentTimeDataTableGroupByTask", Months2024, "任务Id", data.Issue)["2024年2月"]);
 
             var all = List("GetMonthlySpentTimeDataTableGroupByAllTask", Months2024).Single();

@@ -76,7 +76,7 @@ namespace Melverix.WeeklyReport3.Tests
             Assert.Equal("做了4", (string)monday["content"]);
 
             var row = List("GetDailyWeeklyReportSpentTimeDataTableGroupByUserAndTaskType", parameters)
-                .Single(r => (string)r["用户Id"] == data.UserB && (string)r["任务耗时:2024年1月8日"] != null);
+                .Single(r => (string)r["用户Id"] == data.UserB);
             Assert.Equal("3", (string)row["任务耗时:2024年1月8日"]);
             Assert.Equal("做了3", (string)row["任务耗时:2024年1月8日内容"]);
 
@@ -100,6 +100,7 @@ namespace Melverix.WeeklyReport3.Tests
             Assert.Equal(11f, (float)userA["totalTaskSpentTime"]);
             Assert.Equal(4f, (float)userA["totalProjectTime"]);
             Assert.Equal(15f, (float)userA["totalSpentTime"]);
+            Assert.Equal(4f / 15, (float)userA["projectSpentTimePrecent"], 5);
             Assert.Equal(9f, (float)userA["weeklyReportSpentTime_Task"].Single(t => (string)t["taskName"] == "开发任务")["spentTime"]);
 
             var row = Row("GetWeeklyReportSpentTimeDataTableGroupByUser", parameters, data.UserA);

@@ -315,9 +315,6 @@ namespace Melverix.WeeklyReport3.Api
                 // rows are created only when a date has more tasks than any date before it.
                 foreach (var task in item.DailyTaskSpentTime)
                 {
-                    // This is reset at the start of each date, so after the loop it holds the row
-                    // count from before the last date only.
-                    maxCount = dataRowList.Count;
                     for (int i = 0; i < task.WeeklyReportSpentTime_Task.Count; i++)
                     {
                         WeeklyReportSpentTime_Task summaryTask = task.WeeklyReportSpentTime_Task[i];
@@ -344,9 +341,8 @@ namespace Melverix.WeeklyReport3.Api
                 }
 
 
-                // This adds a row holding only the user id and name. It happens when the last date
-                // added no new rows, including when the user has no dates or no tasks. The row
-                // goes into the table before the user's task rows.
+                // This adds a row holding only the user id and name. It happens only when the user
+                // has no dates or no tasks, so no task row was made.
                 if (maxCount == dataRowList.Count)
                 {
                     var dataRow = dataTable.NewRow();

@@ -297,7 +297,7 @@ namespace Melverix.WeeklyReport3.Core
                 {
                     if (child.Children != null)
                     {
-                        child.Children = child.Children.Where(c => !c.Removed).OrderBy(c => c.NumericalOrder).ToList();
+                        child.Children = child.Children.Where(c => removed == true || !c.Removed).OrderBy(c => c.NumericalOrder).ToList();
                         foreach (var grandChild in child.Children)
                         {
                             ReturnChildData(_dbContext, grandChild, removed);

@@ -12,8 +12,8 @@ namespace Melverix.WeeklyReport3.Core
 
         /// <summary>
         /// Returns one page of people matching the filters, each with hours summed per task and per
-        /// project over all matching weekly reports, plus project share and overtime against a
-        /// 40-hour week.
+        /// project over all matching weekly reports, plus project share of all hours spent and
+        /// overtime against a 40-hour week.
         /// </summary>
         internal NormalResult<GetListDataResult<WeeklyReportSpentTimeGroupByUser>> GetSpentTimeGroupByUser(Melverix.WeeklyReport3.ApiContract.GetListDataArgs args)
         {
@@ -180,11 +180,11 @@ namespace Melverix.WeeklyReport3.Core
                     = weeklyReportSpentTimeGroupByUser.TotalTaskSpentTime
                     + weeklyReportSpentTimeGroupByUser.TotalProjectTime;
 
-                // This is project hours over a single 40-hour week, whatever the date range. For
-                // example, 30 project hours gives 0.75.
+                // This is project hours over all hours spent. For example, 30 project hours out of
+                // 40 gives 0.75.
                 weeklyReportSpentTimeGroupByUser.ProjectSpentTimePrecent
                     = weeklyReportSpentTimeGroupByUser.TotalProjectTime
-                    / 40f;
+                    / weeklyReportSpentTimeGroupByUser.TotalSpentTime;
 
                 // For example, 50 hours in total gives (50 - 40) / 40 = 0.25.
                 weeklyReportSpentTimeGroupByUser.OverWorkTimePrecent
