@@ -34,6 +34,12 @@ namespace Melverix.WeeklyReport3.Tests
             var tree = api.Data("/api/Organization/GetOrganizationTree?includeRemoved=true");
             Assert.Contains(tree.Single()["children"].Single(c => (string)c["lable"] == "研发中心")["children"], g => (string)g["lable"] == "测试组");
 
+            // Moving a unit carries its descendants' paths along.
+            api.Data("/api/Organization/CreateOrganization", new { parentId = rootId, name = "市场部" });
+            var marketId = (string)api.Data("/api/Organization/GetOrganizationList", new { parameters = new { parentId = rootId, keyword = "市场部" } })["data"].Single()["id"];
+            api.Data("/api/Organization/UpdateOrganization", new { id = childId, parentId = marketId, name = "研发中心", numericalOrder = 2 });
+            Assert.Equal(string.Join(",", rootId, marketId, childId, grandChildId), (string)api.Data("/api/Organization/GetOrganization?id=" + grandChildId)["idPath"]);
+
             Assert.Equal("根节点组织不能删除", (string)api.Post("/api/Organization/RemoveOrganization?id=" + rootId)["message"]);
             api.Data("/api/Organization/RemoveOrganization?id=" + childId);
             Assert.True((bool)api.Data("/api/Organization/GetOrganization?id=" + childId)["removed"]);
@@ -73,7 +79,8 @@ namespace Melverix.WeeklyReport3.Tests
             api.Data("/api/Task/CreateTask", new { name = "文档编写" });
             Assert.Equal("已经存在相同名称的Task数据", (string)api.Post("/api/Task/CreateTask", new { name = "文档编写" })["message"]);
 
-            var task = api.Data("/api/Task/GetTaskList", new { parameters = new { keyword = "文档编写" } })["data"].Single();
+            var task = api.Data("/api/Task/GetTaskList", new { parameters = new { keyword = "文档编写" }, orderBy = "Name desc" })["data"].Single();
+            Assert.Equal("排序参数不正确", (string)api.Post("/api/Task/GetTaskList", new { orderBy = "NoSuchColumn" })["message"]);
             var id = (string)task["id"];
             api.Data("/api/Task/UpdateTask", new { id, name = "文档整理" });
             Assert.Equal("文档整理", (string)api.Data("/api/Task/GetTask?id=" + id)["name"]);

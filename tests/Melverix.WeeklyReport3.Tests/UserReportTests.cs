@@ -61,6 +61,10 @@ namespace Melverix.WeeklyReport3.Tests
             Assert.Equal("4", (string)row["2024年1月8日开发任务"]);
             Assert.Equal("5", (string)row["2024年3月4日开发任务"]);
 
+            var acrossYears = new { organizationId = data.RootId, scope = 0, startYear = 2023, startMonth = 12, endYear = 2024, endMonth = 1 };
+            userA = List("GetWeeklyReportSpentTimeListGroupByUserAndWeek", acrossYears).Single(u => (string)u["userId"] == data.UserA);
+            Assert.Equal("2024-01-08 00:00:00", (string)userA["weeklyReportSpentTime"].Single()["monday"]);
+
             Refused("GetWeeklyReportSpentTimeListGroupByUserAndWeek", new { organizationId = data.RootId }, "scope参数不能为空！");
         }
 
@@ -102,6 +106,8 @@ namespace Melverix.WeeklyReport3.Tests
             Assert.Equal(15f, (float)userA["totalSpentTime"]);
             Assert.Equal(4f / 15, (float)userA["projectSpentTimePrecent"], 5);
             Assert.Equal(9f, (float)userA["weeklyReportSpentTime_Task"].Single(t => (string)t["taskName"] == "开发任务")["spentTime"]);
+            var acrossYears = new { organizationId = data.OrganizationA, scope = 1, startYear = 2023, startMonth = 12, endYear = 2024, endMonth = 1 };
+            Assert.Equal(9f, (float)List("GetWeeklyReportSpentTimeListGroupByUser", acrossYears).Single()["totalSpentTime"]);
 
             var row = Row("GetWeeklyReportSpentTimeDataTableGroupByUser", parameters, data.UserA);
             Assert.Equal("9", (string)row["任务耗时:开发任务"]);

@@ -94,6 +94,8 @@ namespace Melverix.WeeklyReport3.Tests
             list = ListAdminReports(new Dictionary<string, string> { ["筛选-开始月份"] = "5", ["WithDetails"] = "true" }, "Monday desc");
             Assert.Equal(new[] { july, may }, list["data"].Select(r => (string)r["id"]));
             Assert.Equal("管理员", (string)list["data"][0]["userName"]);
+            list = ListAdminReports(new Dictionary<string, string> { ["筛选-开始年份"] = "2024", ["筛选-开始月份"] = "12", ["筛选-截至年份"] = "2025", ["筛选-截至月份"] = "3" });
+            Assert.Equal(march, (string)list["data"].Single()["id"]);
             Assert.False((bool)api.Post("/api/WeeklyReport/GetWeeklyReportList", new { orderBy = "NoSuchColumn" })["successful"]);
 
             api.Data("/api/WeeklyReport/RemoveWeeklyReport?id=" + july);

@@ -185,6 +185,8 @@ namespace Melverix.WeeklyReport3.Core
 
             if (!string.IsNullOrEmpty(getListDataArgs.OrderBy))
             {
+                if (!WeeklyReportManager.IsOrderByValid<Dictionary>(getListDataArgs.OrderBy))
+                    return new NormalResult<GetListDataResult<Dictionary>>("排序参数不正确");
                 dataQuery = dataQuery.OrderBy(getListDataArgs.OrderBy);
             }
             result.Data = dataQuery.Skip((result.PagingInfo.CurrentPage - 1) * result.PagingInfo.PageSize).Take(result.PagingInfo.PageSize).ToList();
@@ -309,6 +311,8 @@ namespace Melverix.WeeklyReport3.Core
 
             if (!string.IsNullOrEmpty(getListDataArgs.OrderBy))
             {
+                if (!WeeklyReportManager.IsOrderByValid<DictionaryItem>(getListDataArgs.OrderBy))
+                    return new NormalResult<GetListDataResult<DictionaryItem>>("排序参数不正确");
                 dataQuery = dataQuery.OrderBy(getListDataArgs.OrderBy);
             }
             result.Data = dataQuery.Skip((result.PagingInfo.CurrentPage - 1) * result.PagingInfo.PageSize).Take(result.PagingInfo.PageSize).ToList();

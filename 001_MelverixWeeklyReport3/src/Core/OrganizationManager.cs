@@ -135,7 +135,7 @@ namespace Melverix.WeeklyReport3.Core
                     return new NormalResult(ResultCode.Fail, "未查询到选择的父节点组织信息，请刷新页面后重试");
                 }
                 // The path is rebuilt from the parent's current IdPath, so a unit moved to another
-                // parent gets the new ancestors. Descendants' paths are not touched here.
+                // parent gets the new ancestors; its descendants' paths follow below.
                 organization.IdPath = parentOrg.IdPath + "," + organization.Id.ToString();
             }
             else
@@ -151,7 +151,13 @@ namespace Melverix.WeeklyReport3.Core
             }
             // Every value except Id and DomainId is copied onto the tracked row. This keeps the
             // unit in its domain and its key unchanged, and carries over the rebuilt IdPath.
+            var oldIdPath = oldData.IdPath;
             MelverixMapper.SetValuesWithoutProperties(organization, oldData, new string[]{ "Id", "DomainId"}, true);
+            // Every descendant's IdPath starts with the old path, which is swapped for the new one.
+            foreach (var descendant in this._dbContext.Organization.Where(c => c.IdPath.StartsWith(oldIdPath + ",")).ToList())
+            {
+                descendant.IdPath = organization.IdPath + descendant.IdPath.Substring(oldIdPath.Length);
+            }
             _dbContext.SaveChanges();
             return new NormalResult();
         }
@@ -244,6 +250,8 @@ namespace Melverix.WeeklyReport3.Core
             {
                 // OrderBy here takes a dynamic ordering string, such as "Name desc", from the
                 // request; with no order given, the page order is whatever the database returns.
+                if (!WeeklyReportManager.IsOrderByValid<Organization>(args.OrderBy))
+                    return new NormalResult<GetListDataResult<Organization>>("排序参数不正确");
                 query = query.OrderBy(args.OrderBy);
             }
             // Pages after the total count is taken, so the count covers every filtered row, not

@@ -312,6 +312,8 @@ namespace Melverix.WeeklyReport3.Core
             result.PagingInfo.UpdateTotalCount(queryable.Count());
             if (!string.IsNullOrEmpty(args.OrderBy))
             {
+                if (!WeeklyReportManager.IsOrderByValid<T>(args.OrderBy))
+                    return new NormalResult<GetListDataResult<T>>("排序参数不正确");
                 queryable = queryable.OrderBy(args.OrderBy);
             }
             result.Data = queryable.Skip((result.PagingInfo.CurrentPage - 1) * result.PagingInfo.PageSize).Take(result.PagingInfo.PageSize).ToList();

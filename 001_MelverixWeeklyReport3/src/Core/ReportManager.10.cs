@@ -45,10 +45,11 @@ namespace Melverix.WeeklyReport3.Core
 
             var ids = entities
                 .GroupBy(m => new { UserId = m.WeeklyReport.UserId, UserName = m.WeeklyReport.User.Name, OrganizationId = m.WeeklyReport.OrganizationId, OrganizationName = m.WeeklyReport.Organization.Name })
-                .Select(m => m.Key);
+                .Select(m => m.Key)
+                .OrderBy(m => m.UserId).ThenBy(m => m.OrganizationId);
 
             // Pages over person and department pairs, not over booked rows, so one row can span
-            // many tasks. Page 3 with size 20 skips 40 pairs and takes the next 20.
+            // many tasks. Page 3 with size 20 skips 40 pairs, in id order, and takes the next 20.
             var data = ids.Skip((args.PagingInfo.CurrentPage - 1) * args.PagingInfo.PageSize).Take(args.PagingInfo.PageSize);
 
             // The paged pairs are joined back to the filtered bookings on user and department, so

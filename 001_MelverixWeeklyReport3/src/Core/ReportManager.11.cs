@@ -49,9 +49,10 @@ namespace Melverix.WeeklyReport3.Core {
                     m.WeeklyReport.OrganizationId,
                     OrganizationName = m.WeeklyReport.Organization.Name,
                 })
-                .Select(m => m.Key);
+                .Select(m => m.Key)
+                .OrderBy(m => m.OrganizationId);
             // CurrentPage counts from 1, e.g. page 3 with PageSize 20 skips 40 departments and
-            // takes the next 20.
+            // takes the next 20; the id order keeps both runs of the page on the same departments.
             var organizationGroup = yyyy
                 .Skip((args.PagingInfo.CurrentPage - 1) * args.PagingInfo.PageSize)//分页
                 .Take(args.PagingInfo.PageSize);//分页

@@ -50,9 +50,11 @@ namespace Melverix.WeeklyReport3.Core
                     ProjectId = a.Key.ProjectId,
                     ProjectName = a.Key.Name,
                     ProjectSerialNumber = a.Key.SerialNumber
-                });
+                })
+                .OrderBy(a => a.ProjectId);
 
-            // A page number of 1 skips nothing; the page counts from 1.
+            // A page number of 1 skips nothing; the page counts from 1. Projects are paged in id
+            // order.
             var matchingResult = groupResult
                 .Skip((request.PagingInfo.CurrentPage - 1) * request.PagingInfo.PageSize)
                 .Take(request.PagingInfo.PageSize);

@@ -92,8 +92,8 @@ namespace Melverix.WeeklyReport3.Core
 
             // Tasks are paged first as distinct (TaskId, TaskName) keys, so each task appears once
             // per page however many items it has.
-            var groups = taskItemQuery.GroupBy(item => new { item.TaskId, TaskName = item.Task.Name }).Select(item => item.Key);
-            // CurrentPage is 1-based: page 2 with PageSize 20 skips 20 tasks.
+            var groups = taskItemQuery.GroupBy(item => new { item.TaskId, TaskName = item.Task.Name }).Select(item => item.Key).OrderBy(item => item.TaskId);
+            // CurrentPage is 1-based: page 2 with PageSize 20 skips 20 tasks, in task id order.
             var groupsPage = groups.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize);
 
             // The page of task keys is joined back to the filtered items so only those tasks'

@@ -50,8 +50,8 @@ namespace Melverix.WeeklyReport3.Core
             }
 
             var group1 = query.GroupBy(p => new { p.TaskId, TaskName = p.Task.Name });
-            var list3 = group1.Select(p => p.Key);
-            // Pages are one-based; page 1 skips nothing.
+            var list3 = group1.Select(p => p.Key).OrderBy(p => p.TaskId);
+            // Pages are one-based; page 1 skips nothing. Tasks are paged in id order.
             var list3_1 = list3.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize);
             // Joining the paged task keys back to the filtered rows keeps the monthly sums limited
             // to tasks on this page, so the month rows come from at most PageSize tasks.

@@ -50,9 +50,10 @@ namespace Melverix.WeeklyReport3.Core
             }
 
             var gs0 = ts.GroupBy(t => new { t.WeeklyReport.OrganizationId, OrganizationName = t.WeeklyReport.Organization.Name });
-            var gsTemp = gs0.Select(t => t.Key);
-            // Paging is applied to the distinct organization keys, not to report rows, so each
-            // page holds PageSize whole organizations. Example: page 3 of size 10 skips 20 keys.
+            var gsTemp = gs0.Select(t => t.Key).OrderBy(t => t.OrganizationId);
+            // Paging is applied to the distinct organization keys, in id order, not to report
+            // rows, so each page holds PageSize whole organizations. Example: page 3 of size 10
+            // skips 20 keys.
             var gs = gsTemp.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize);
             
             // Joining the paged keys back to the filtered rows keeps the sum limited to this
@@ -127,7 +128,7 @@ namespace Melverix.WeeklyReport3.Core
             var result = new GetListDataResult<UserSpentTimeGroupByTask>();
             result.PagingInfo = new ResultPagingInfo(a.PagingInfo);
             result.PagingInfo.UpdateTotalCount(groups.Count());
-            result.Data = groups.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize).ToList();
+            result.Data = groups.OrderBy(t => t.UserId).ThenBy(t => t.OrganizationId).Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize).ToList();
 
             return new NormalResult<GetListDataResult<UserSpentTimeGroupByTask>>() { Data = result };
         }

@@ -55,14 +55,15 @@ namespace Melverix.WeeklyReport3.Core
             if (!args.Parameters.IsNullOrEmpty("startYear"))
             {
                 var startYear = args.Parameters.GetIntValue("startYear");
-                // Year and month bounds are applied separately, so a month bound limits every year
-                // in range, not only the first or last year.
+                // A month bound limits only its own year, so 2023-11 to 2024-02 keeps December
+                // and January; without a year it limits every year.
                 x = x.Where(e => e.Year >= startYear);
             }
             if (!args.Parameters.IsNullOrEmpty("startMonth"))
             {
                 var startMonth = args.Parameters.GetIntValue("startMonth");
-                x = x.Where(e => e.Month >= startMonth);
+                var startYear = args.Parameters.IsNullOrEmpty("startYear") ? int.MaxValue : args.Parameters.GetIntValue("startYear");
+                x = x.Where(e => e.Year > startYear || e.Month >= startMonth);
             }
             if (!args.Parameters.IsNullOrEmpty("endYear"))
             {
@@ -72,7 +73,8 @@ namespace Melverix.WeeklyReport3.Core
             if (!args.Parameters.IsNullOrEmpty("endMonth"))
             {
                 var endMonth = args.Parameters.GetIntValue("endMonth");
-                x = x.Where(e => e.Month <= endMonth);
+                var endYear = args.Parameters.IsNullOrEmpty("endYear") ? int.MinValue : args.Parameters.GetIntValue("endYear");
+                x = x.Where(e => e.Year < endYear || e.Month <= endMonth);
             }
 
             // Ordering by Monday before grouping keeps each user's rows in week order and fixes

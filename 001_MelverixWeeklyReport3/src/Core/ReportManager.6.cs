@@ -76,8 +76,8 @@ namespace Melverix.WeeklyReport3.Core
                 }
             }
 
-            // Each bound is optional and applied on its own. Year and month are compared
-            // separately, not as one combined date.
+            // Each bound is optional. A month bound limits only its own year, so 2023-11 to
+            // 2024-02 keeps December and January; without a year it limits every year.
             if (!args.Parameters.IsNullOrEmpty("startYear"))
             {
                 var startYear = args.Parameters.GetIntValue(idName: "startYear");
@@ -87,7 +87,8 @@ namespace Melverix.WeeklyReport3.Core
             if (!args.Parameters.IsNullOrEmpty("startMonth"))
             {
                 var startMonth = args.Parameters.GetIntValue(idName: "startMonth");
-                queryable = queryable.Where(t => t.Month >= startMonth);
+                var startYear = args.Parameters.IsNullOrEmpty("startYear") ? int.MaxValue : args.Parameters.GetIntValue(idName: "startYear");
+                queryable = queryable.Where(t => t.Year > startYear || t.Month >= startMonth);
             }
 
             if (!args.Parameters.IsNullOrEmpty("endYear"))
@@ -99,7 +100,8 @@ namespace Melverix.WeeklyReport3.Core
             if (!args.Parameters.IsNullOrEmpty("endMonth"))
             {
                 var endMonth = args.Parameters.GetIntValue(idName: "endMonth");
-                queryable = queryable.Where(t => t.Month <= endMonth);
+                var endYear = args.Parameters.IsNullOrEmpty("endYear") ? int.MinValue : args.Parameters.GetIntValue(idName: "endYear");
+                queryable = queryable.Where(t => t.Year < endYear || t.Month <= endMonth);
             }
 
             // The list is sorted by Monday, so people come out in the order of their first entry

@@ -60,10 +60,10 @@ namespace Melverix.WeeklyReport3.Core
             {
                 ProjectId = _.ProjectId,
                 ProjectName = _.Project.Name,
-            }).Select(_ => _.Key);
+            }).Select(_ => _.Key).OrderBy(_ => _.ProjectId);
             // Pages over distinct project groups rather than rows, so each page holds whole
-            // projects. CurrentPage is 1-based: page 3 with size 20 skips 40 groups. No OrderBy
-            // precedes Skip, so page contents depend on the database's group order.
+            // projects. CurrentPage is 1-based: page 3 with size 20 skips 40 groups. The groups
+            // are ordered by project id, so both runs of the page pick the same projects.
             var s1 = groupquery.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize);
             // Joins only the paged projects back to the filtered rows, then sums hours per project
             // and task, so task totals are limited to this page's projects.

@@ -320,9 +320,10 @@ namespace Melverix.WeeklyReport3.Core
 
             if (!string.IsNullOrEmpty(args.OrderBy))
             {
-                // OrderBy takes a Dynamic LINQ string such as "Name desc", which is parsed at run
-                // time against Role's members, so an unknown member name throws here rather than
-                // at compile time.
+                // OrderBy takes a Dynamic LINQ string such as "Name desc". Only Role's member names,
+                // each with an optional direction, pass; anything else is refused before parsing.
+                if (!WeeklyReportManager.IsOrderByValid<Role>(args.OrderBy))
+                    return new NormalResult<GetListDataResult<Role>>("排序参数不正确");
                 query = query.OrderBy(args.OrderBy);
             }
             // Page numbers are 1-based: with CurrentPage 3 and PageSize 20, rows 41 to 60 of the
@@ -445,6 +446,8 @@ namespace Melverix.WeeklyReport3.Core
 
             if (!string.IsNullOrEmpty(args.OrderBy))
             {
+                if (!WeeklyReportManager.IsOrderByValid<User>(args.OrderBy))
+                    return new NormalResult<GetListDataResult<User>>("排序参数不正确");
                 query = query.OrderBy(args.OrderBy);
             }
 

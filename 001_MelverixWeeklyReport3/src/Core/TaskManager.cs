@@ -200,9 +200,11 @@ namespace Melverix.WeeklyReport3.Core
             result.PagingInfo.UpdateTotalCount(recordCount);
             if (!string.IsNullOrEmpty(args.OrderBy))
             {
-                // OrderBy takes the caller's string as a System.Linq.Dynamic.Core expression, so
-                // it must name members of Task. Without an OrderBy string the page comes back in
-                // whatever order the database returns.
+                // OrderBy takes the caller's string as a System.Linq.Dynamic.Core expression, and
+                // only members of Task, each with an optional direction, pass. Without an OrderBy
+                // string the page comes back in whatever order the database returns.
+                if (!WeeklyReportManager.IsOrderByValid<Models.Task>(args.OrderBy))
+                    return new NormalResult<GetListDataResult<Models.Task>>("排序参数不正确");
                 queryable = queryable.OrderBy(args.OrderBy);
             }
             // Rows are skipped for the pages before CurrentPage, so pages count from 1. For

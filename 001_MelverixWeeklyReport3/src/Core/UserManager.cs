@@ -171,6 +171,8 @@ namespace Melverix.WeeklyReport3.Core
             result.PagingInfo.UpdateTotalCount(queryable.Count());
             if (!string.IsNullOrEmpty(args.OrderBy))
             {
+                if (!WeeklyReportManager.IsOrderByValid<User>(args.OrderBy))
+                    return new NormalResult<GetListDataResult<User>>("排序参数不正确");
                 queryable = queryable.OrderBy(args.OrderBy);
             }
             result.Data = queryable.Skip((result.PagingInfo.CurrentPage - 1) * result.PagingInfo.PageSize).Take(result.PagingInfo.PageSize).ToList();

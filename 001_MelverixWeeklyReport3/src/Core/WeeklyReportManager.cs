@@ -249,7 +249,9 @@ namespace Melverix.WeeklyReport3.Core
             if (!args.Parameters.IsNullOrEmpty("筛选-开始月份"))
             {
                 var startMonth = args.Parameters.GetIntValue("筛选-开始月份");
-                query = query.Where(c => c.Month >= startMonth);
+                // A month bound limits only its own year; without a year it limits every year.
+                var startYear = args.Parameters.IsNullOrEmpty("筛选-开始年份") ? int.MaxValue : args.Parameters.GetIntValue("筛选-开始年份");
+                query = query.Where(c => c.Year > startYear || c.Month >= startMonth);
             }
 
             if (!args.Parameters.IsNullOrEmpty("筛选-截至年份"))
@@ -261,7 +263,8 @@ namespace Melverix.WeeklyReport3.Core
             if (!args.Parameters.IsNullOrEmpty("筛选-截至月份"))
             {
                 var endMonth = args.Parameters.GetIntValue("筛选-截至月份");
-                query = query.Where(c => c.Month <= endMonth);
+                var endYear = args.Parameters.IsNullOrEmpty("筛选-截至年份") ? int.MinValue : args.Parameters.GetIntValue("筛选-截至年份");
+                query = query.Where(c => c.Year < endYear || c.Month <= endMonth);
             }
 
             result.PagingInfo = new ResultPagingInfo(args.PagingInfo);
@@ -270,7 +273,7 @@ namespace Melverix.WeeklyReport3.Core
 
             if (!string.IsNullOrEmpty(args.OrderBy))
             {
-                if (!IsOrderByValid(args.OrderBy))
+                if (!IsOrderByValid<WeeklyReport>(args.OrderBy))
                     return new NormalResult<GetListDataResult<WeeklyReport>>("排序参数不正确");
                 query = query.OrderBy(args.OrderBy);
             }
@@ -286,7 +289,7 @@ namespace Melverix.WeeklyReport3.Core
         }
 
 
-        private static bool IsOrderByValid(string orderBy)
+        internal static bool IsOrderByValid<T>(string orderBy)
         {
             var directions = new[] { "asc", "ascending", "desc", "descending" };
             foreach (var clause in orderBy.Split(','))
@@ -296,7 +299,7 @@ namespace Melverix.WeeklyReport3.Core
                     return false;
                 if (parts.Length == 2 && !directions.Contains(parts[1], StringComparer.OrdinalIgnoreCase))
                     return false;
-                var type = typeof(WeeklyReport);
+                var type = typeof(T);
                 foreach (var name in parts[0].Split('.'))
                 {
                     var property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase);

@@ -6,6 +6,11 @@ namespace Melverix.WeeklyReport3.Infrastructure
     public class AppSettings
     {
         public EnvironmentSettings Environment { get; set; } = new EnvironmentSettings();
+
+        /// <summary>
+        /// 初始化本地域时管理员admin的密码
+        /// </summary>
+        public string AdminPassword { get; set; }
     }
 
     /// <summary>

@@ -72,6 +72,10 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             // This shares the manager call with GetWeeklyReportSpentTimeListGroupByUserAndWeek.
             // The two endpoints differ only in whether the rows come back typed or as a table.
             var result = _reportManager.GetSpentTimeByUserAndWeek(args);
+            if (result.Successful == false)
+            {
+                return new NormalResult<GetListDataResult>(result.Message);
+            }
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             // The typed rows are flattened into a table for the DataTable endpoint. The paging
@@ -183,6 +187,10 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         {
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
             var result = _reportManager.GetSpentTimeGroupByUser(args);
+            if (result.Successful == false)
+            {
+                return new NormalResult<GetListDataResult>(result.Message);
+            }
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             resultData.Data = result.Data.Data.ConvertToDataTable();
@@ -368,6 +376,10 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         public NormalResult<GetListDataResult> GetUserSpentTimeDataTableGroupByProject(GetListDataArgs args)
         {
             var result = _reportManager.GetUserSpentTimeByProject(args);
+            if (result.Successful == false)
+            {
+                return new NormalResult<GetListDataResult>(result.Message);
+            }
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             resultData.Data = result.Data.Data.ConvertToDataTable();
@@ -400,6 +412,10 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         public NormalResult<GetListDataResult> GetOrganizationSpentTimeDataTableGroupByProject(GetListDataArgs args)
         {
             var result = _reportManager.GetOrganizationSpentTime(args);
+            if (result.Successful == false)
+            {
+                return new NormalResult<GetListDataResult>(result.Message);
+            }
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             resultData.Data = result.Data.Data.ConvertToDataTable();
@@ -616,6 +632,10 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             // The caller's arguments are passed to the manager exactly as received, for the
             // per-organization task totals.
             var result = _reportManager.GetOrganizationSpentTimeByTask(args);
+            if (result.Successful == false)
+            {
+                return new NormalResult<GetListDataResult>(result.Message);
+            }
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             resultData.Data = result.Data.Data.ConvertToDataTable();
@@ -636,6 +656,10 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             // The caller's arguments are passed to the manager exactly as received, for each
             // user's totals per task.
             var result = _reportManager.GetUserSpentTimeGroupByTask(args);
+            if (result.Successful == false)
+            {
+                return new NormalResult<GetListDataResult>(result.Message);
+            }
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             resultData.Data = result.Data.Data.ConvertToDataTable();

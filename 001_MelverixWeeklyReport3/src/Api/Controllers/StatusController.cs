@@ -1,5 +1,6 @@
 using AutoMapper;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Options;
 using Melverix.WeeklyReport3.Common;
 using Melverix.WeeklyReport3.Core;
 using Melverix.WeeklyReport3.Infrastructure;
@@ -20,6 +21,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         private readonly DictionaryManager _dictionaryManager;
         private readonly TaskManager _taskManager;
         private readonly ProjectManager _projectManager;
+        private readonly AppSettings _appSettings;
         private Guid _domainId = Guid.Parse("E99DBFBC-9B40-4A75-BCB0-363BB0F0B314");
 
         public StatusController(
@@ -29,7 +31,8 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             DomainManager domainManager,
             DictionaryManager dictionaryManager,
             TaskManager taskManager,
-            ProjectManager projectManager
+            ProjectManager projectManager,
+            IOptions<AppSettings> settings
             )
         {
             _mapper = mapper;
@@ -39,6 +42,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             _dictionaryManager = dictionaryManager;
             _taskManager = taskManager;
             _projectManager = projectManager;
+            _appSettings = settings.Value;
         }
 
         [HttpGet]
@@ -94,7 +98,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
                 Email = "",
                 RootOrganizationName = "根组织结构"
             };
-            newDomain.Password = IOHelper.GetMD5HashFromString("a");
+            newDomain.Password = IOHelper.GetMD5HashFromString(_appSettings.AdminPassword);
 
             var createResult = _domainManager.CreateDomain(newDomain);
             if (!createResult.Successful)

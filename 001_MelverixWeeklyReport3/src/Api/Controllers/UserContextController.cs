@@ -59,7 +59,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             var rootOrganizationUserTask = _organizationManager.GetOrganizationByDomainAsync(user.DomainId);
             var settingsUserTask = _domainManager.GetSettingsAsync(user.DomainId);
 
-            await System.Threading.Tasks.Task.WhenAll(settingsUserTask);
+            await System.Threading.Tasks.Task.WhenAll(rootOrganizationUserTask, settingsUserTask);
             var rootOrganization = _mapper.Map<OrganizationOutDto>(rootOrganizationUserTask.Result.Data);
             var settings = _mapper.Map<SettingsDto>(settingsUserTask.Result.Data);
 
