@@ -15,21 +15,21 @@ namespace Melverix.WeeklyReport3.Core
         /// task's month list covers the span of all months found on that page, with gaps filled by
         /// zero entries.
         /// </summary>
-        internal NormalResult<GetListDataResult<MonthlySpentTimeGroupByTask>> GetMonthlySpentTimeReport(GetListDataArgs a)
+        internal NormalResult<GetListDataResult<MonthlySpentTimeGroupByTask>> GetMonthlySpentTimeGroupByTask(GetListDataArgs args)
         {
-            Guid domainId = a.Parameters.GetGuidValue(UIConfig.pn_DomainId);
+            Guid domainId = args.Parameters.GetGuidValue(UIConfig.pn_DomainId);
 
             IQueryable<WeeklyReportItem_Task> query = dbContext.WeeklyReportItem_Task.AsNoTracking().Where(p => p.DomainId == domainId && p.SpentTime != null);
             DateTime startDate;
             DateTime endDate;
             // The period filter applies only when all four parts are present; if any is missing,
             // all dates are included.
-            if (!a.Parameters.IsNullOrEmpty("StartYear") && !a.Parameters.IsNullOrEmpty("StartMonth") && !a.Parameters.IsNullOrEmpty("EndYear") && !a.Parameters.IsNullOrEmpty("EndMonth"))
+            if (!args.Parameters.IsNullOrEmpty("StartYear") && !args.Parameters.IsNullOrEmpty("StartMonth") && !args.Parameters.IsNullOrEmpty("EndYear") && !args.Parameters.IsNullOrEmpty("EndMonth"))
             {
-                int startYear = a.Parameters.GetIntValue("StartYear");
-                int startMonth = a.Parameters.GetIntValue("StartMonth");
-                int endYear = a.Parameters.GetIntValue("EndYear");
-                int endMonth = a.Parameters.GetIntValue("EndMonth");
+                int startYear = args.Parameters.GetIntValue("StartYear");
+                int startMonth = args.Parameters.GetIntValue("StartMonth");
+                int endYear = args.Parameters.GetIntValue("EndYear");
+                int endMonth = args.Parameters.GetIntValue("EndMonth");
                 startDate = new DateTime(startYear, startMonth, 1);
                 // The end bound is the last second of the end month's final day, so records dated
                 // anywhere in that month match; any sub-second part after 23:59:59 falls outside.
@@ -38,30 +38,30 @@ namespace Melverix.WeeklyReport3.Core
                 query = query.Where(p => p.Date >= startDate && p.Date <= endDate);
             }
 
-            if (!a.Parameters.IsNullOrEmpty(WeeklyReportItem_Task.pn_TaskId))
+            if (!args.Parameters.IsNullOrEmpty(WeeklyReportItem_Task.pn_TaskId))
             {
-                Guid taskId = a.Parameters.GetGuidValue(WeeklyReportItem_Task.pn_TaskId);
+                Guid taskId = args.Parameters.GetGuidValue(WeeklyReportItem_Task.pn_TaskId);
                 query = query.Where(p => p.TaskId == taskId);
             }
-            if (!a.Parameters.IsNullOrEmpty("UserId"))
+            if (!args.Parameters.IsNullOrEmpty("UserId"))
             {
-                Guid userId = a.Parameters.GetGuidValue("UserId");
+                Guid userId = args.Parameters.GetGuidValue("UserId");
                 query = query.Where(p => p.WeeklyReport.UserId == userId);
             }
 
-            var group1 = query.GroupBy(p => new { p.TaskId, TaskName = p.Task.Name });
-            var list3 = group1.Select(p => p.Key).OrderBy(p => p.TaskId);
+            var taskGroups = query.GroupBy(p => new { p.TaskId, TaskName = p.Task.Name });
+            var tasks = taskGroups.Select(p => p.Key).OrderBy(p => p.TaskId);
             // Pages are one-based; page 1 skips nothing. Tasks are paged in id order.
-            var list3_1 = list3.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize);
+            var taskPage = tasks.Skip((args.PagingInfo.CurrentPage - 1) * args.PagingInfo.PageSize).Take(args.PagingInfo.PageSize);
             // Joining the paged task keys back to the filtered rows keeps the monthly sums limited
             // to tasks on this page, so the month rows come from at most PageSize tasks.
-            var list4 = list3_1.Join(query, p1 => p1.TaskId, p2 => p2.TaskId, (p1, p2) => new { c = p1, b = p2 });
-            var group2 = list4.GroupBy(p => new { p.c.TaskId, p.c.TaskName, p.b.Year, p.b.Month }, p => p.b);
-            var list5 = group2.Select(p => new { p.Key.TaskId, p.Key.TaskName, p.Key.Year, p.Key.Month, SpentTime = p.Sum(q => q.SpentTime.Value) });
+            var taskItems = taskPage.Join(query, p1 => p1.TaskId, p2 => p2.TaskId, (p1, p2) => new { c = p1, b = p2 });
+            var monthGroups = taskItems.GroupBy(p => new { p.c.TaskId, p.c.TaskName, p.b.Year, p.b.Month }, p => p.b);
+            var monthlySpentTimes = monthGroups.Select(p => new { p.Key.TaskId, p.Key.TaskName, p.Key.Year, p.Key.Month, SpentTime = p.Sum(q => q.SpentTime.Value) });
             // Ordering by year then month makes the first and last rows the earliest and latest
             // months, which the min/max reads below depend on.
-            var list6 = list5.OrderBy(p => p.Year).ThenBy(p => p.Month);
-            var totalList = list6.ToList();
+            var orderedMonthlySpentTimes = monthlySpentTimes.OrderBy(p => p.Year).ThenBy(p => p.Month);
+            var totalList = orderedMonthlySpentTimes.ToList();
             int minYear = 0;
             int minMonth = 0;
             int maxYear = 0;
@@ -76,19 +76,19 @@ namespace Melverix.WeeklyReport3.Core
                 maxMonth = totalList[totalList.Count - 1].Month;
             }
 
-            List<MonthlySpentTimeGroupByTask> list2 = new List<MonthlySpentTimeGroupByTask>();
+            List<MonthlySpentTimeGroupByTask> resultList = new List<MonthlySpentTimeGroupByTask>();
             //先为这批任务创建MonthlySpentTimeGroupByTask对象，此时该对象不填充它的月份记录列表
-            foreach (var task in list3_1)
+            foreach (var task in taskPage)
             {
                 MonthlySpentTimeGroupByTask item = new MonthlySpentTimeGroupByTask()
                 {
                     TaskId = task.TaskId,
                     TaskName = task.TaskName
                 };
-                list2.Add(item);
+                resultList.Add(item);
             }
 
-            foreach (var item in list2)
+            foreach (var item in resultList)
             {
                 //填充月份记录列表数据
                 item.MonthList = totalList.Where(p => p.TaskId == item.TaskId).Select(p => new MonthlySpentTimeGroupByTask_Month
@@ -130,11 +130,11 @@ namespace Melverix.WeeklyReport3.Core
             }
 
             GetListDataResult<MonthlySpentTimeGroupByTask> result = new GetListDataResult<MonthlySpentTimeGroupByTask>();
-            result.PagingInfo = new ResultPagingInfo(a.PagingInfo);
+            result.PagingInfo = new ResultPagingInfo(args.PagingInfo);
             // The total counts distinct tasks across all pages, not month rows.
-            int totalCount = list3.Count();
+            int totalCount = tasks.Count();
             result.PagingInfo.UpdateTotalCount(totalCount);
-            result.Data = list2;
+            result.Data = resultList;
             return new NormalResult<GetListDataResult<MonthlySpentTimeGroupByTask>>
             {
                 Data = result
@@ -142,27 +142,27 @@ namespace Melverix.WeeklyReport3.Core
         }
     
         /// <summary>
-        /// Monthly totals over all tasks, with the filters of GetMonthlySpentTimeReport.
+        /// Monthly totals over all tasks, with the filters of GetMonthlySpentTimeGroupByTask.
         /// </summary>
-        internal NormalResult<GetListDataResult<MonthlySpentTime>> GetMonthlySpentTimes2(GetListDataArgs a)
+        internal NormalResult<GetListDataResult<MonthlySpentTime>> GetMonthlySpentTimeOfAllTasks(GetListDataArgs args)
         {
-            Guid domainId = a.Parameters.GetGuidValue(UIConfig.pn_DomainId);
+            Guid domainId = args.Parameters.GetGuidValue(UIConfig.pn_DomainId);
 
             IQueryable<WeeklyReportItem_Task> query = dbContext.WeeklyReportItem_Task.AsNoTracking().Where(p => p.DomainId == domainId && p.SpentTime != null);
-            if (!a.Parameters.IsNullOrEmpty("StartYear") && !a.Parameters.IsNullOrEmpty("StartMonth") && !a.Parameters.IsNullOrEmpty("EndYear") && !a.Parameters.IsNullOrEmpty("EndMonth"))
+            if (!args.Parameters.IsNullOrEmpty("StartYear") && !args.Parameters.IsNullOrEmpty("StartMonth") && !args.Parameters.IsNullOrEmpty("EndYear") && !args.Parameters.IsNullOrEmpty("EndMonth"))
             {
-                GetMonthRange(a, out DateTime startDate, out DateTime endDate);
+                GetMonthRange(args, out DateTime startDate, out DateTime endDate);
                 query = query.Where(p => p.Date >= startDate && p.Date <= endDate);
             }
 
-            if (!a.Parameters.IsNullOrEmpty(WeeklyReportItem_Task.pn_TaskId))
+            if (!args.Parameters.IsNullOrEmpty(WeeklyReportItem_Task.pn_TaskId))
             {
-                Guid taskId = a.Parameters.GetGuidValue(WeeklyReportItem_Task.pn_TaskId);
+                Guid taskId = args.Parameters.GetGuidValue(WeeklyReportItem_Task.pn_TaskId);
                 query = query.Where(p => p.TaskId == taskId);
             }
-            if (!a.Parameters.IsNullOrEmpty("UserId"))
+            if (!args.Parameters.IsNullOrEmpty("UserId"))
             {
-                Guid userId = a.Parameters.GetGuidValue("UserId");
+                Guid userId = args.Parameters.GetGuidValue("UserId");
                 query = query.Where(p => p.WeeklyReport.UserId == userId);
             }
 
@@ -170,7 +170,7 @@ namespace Melverix.WeeklyReport3.Core
                 .OrderBy(p => p.Key.Year).ThenBy(p => p.Key.Month)
                 .Select(p => new MonthlySpentTime { Year = p.Key.Year, Month = p.Key.Month, SpentTime = p.Sum(q => q.SpentTime.Value) })
                 .ToList();
-            return ToMonthlySpentTimeResult(a, months);
+            return ToMonthlySpentTimeResult(args, months);
         }
     }
 }

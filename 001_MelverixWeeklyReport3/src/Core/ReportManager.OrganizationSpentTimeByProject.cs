@@ -35,7 +35,7 @@ namespace Melverix.WeeklyReport3.Core {
             }
             // Only rows with SpentTime set are kept, which lets the later Sum read SpentTime.Value
             // directly.
-            var wrItems = this.dbContext.WeeklyReportItem_Project.AsNoTracking()
+            var wrItems = dbContext.WeeklyReportItem_Project.AsNoTracking()
                 .Where(m => m.SpentTime != null && m.ProjectId == projectId);
             if (startDate != null) {
                 wrItems = wrItems.Where(m => m.Date >= startDate.Value);
@@ -44,7 +44,7 @@ namespace Melverix.WeeklyReport3.Core {
                 wrItems = wrItems.Where(m => m.Date <= endDate.Value);
             }
             //部门分组
-            var yyyy = wrItems
+            var organizationGroups = wrItems
                 .GroupBy(m => new {
                     m.WeeklyReport.OrganizationId,
                     OrganizationName = m.WeeklyReport.Organization.Name,
@@ -53,11 +53,11 @@ namespace Melverix.WeeklyReport3.Core {
                 .OrderBy(m => m.OrganizationId);
             // CurrentPage counts from 1, e.g. page 3 with PageSize 20 skips 40 departments and
             // takes the next 20; the id order keeps both runs of the page on the same departments.
-            var organizationGroup = yyyy
+            var organizationPage = organizationGroups
                 .Skip((args.PagingInfo.CurrentPage - 1) * args.PagingInfo.PageSize)//分页
                 .Take(args.PagingInfo.PageSize);//分页
             //部门任务分组
-            var xxxx = organizationGroup
+            var taskSpentTimes = organizationPage
                 .Join(wrItems, m => m.OrganizationId, m => m.WeeklyReport.OrganizationId,
                     (a, b) => new { a, b })
                 .Select(m => new { m.a.OrganizationId, m.a.OrganizationName, TaskId = m.b.ProjectTaskId, TaskName = m.b.ProjectTask.Name, m.b.SpentTime })
@@ -76,18 +76,18 @@ namespace Melverix.WeeklyReport3.Core {
                 })
                 .ToList();
             //部门分组
-            var organizationGroup2 = new List<OrganizationSpentTimeGroupByProject>();
-            // organizationGroup is still a query, so this loop sends it to the database again,
+            var organizationSpentTimes = new List<OrganizationSpentTimeGroupByProject>();
+            // organizationPage is still a query, so this loop sends it to the database again,
             // separately from the join above.
-            foreach (var item in organizationGroup) {
+            foreach (var item in organizationPage) {
                 var organizationSpentTime = new OrganizationSpentTimeGroupByProject {
                     OrganizationId = item.OrganizationId,
                     OrganizationName = item.OrganizationName,
                 };
-                organizationGroup2.Add(organizationSpentTime);
+                organizationSpentTimes.Add(organizationSpentTime);
             }
-            foreach (var item in organizationGroup2) {
-                item.Task = xxxx.Where(m => m.organizationId == item.OrganizationId)
+            foreach (var item in organizationSpentTimes) {
+                item.Task = taskSpentTimes.Where(m => m.organizationId == item.OrganizationId)
                     .Select(m => new OrganizationSpentTimeGroupByProject_Task {
                         Id = m.taskId,
                         Name = m.taskName,
@@ -102,9 +102,9 @@ namespace Melverix.WeeklyReport3.Core {
             resultData.PagingInfo = new ResultPagingInfo(args.PagingInfo);
             // This counts every department group before paging, so the total covers all pages and
             // not just this one.
-            var count = yyyy.Count();
+            var count = organizationGroups.Count();
             resultData.PagingInfo.UpdateTotalCount(count);
-            resultData.Data = organizationGroup2;
+            resultData.Data = organizationSpentTimes;
             var result = new NormalResult<GetListDataResult<OrganizationSpentTimeGroupByProject>> { Data = resultData };
             return result;
         }

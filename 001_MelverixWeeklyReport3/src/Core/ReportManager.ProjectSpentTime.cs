@@ -9,35 +9,35 @@ namespace Melverix.WeeklyReport3.Core
 {
     public partial class ReportManager
     {
-        internal NormalResult<GetListDataResult<ProjectSpentTime>> GetProjectSpentTimes(GetListDataArgs a)
+        internal NormalResult<GetListDataResult<ProjectSpentTime>> GetProjectSpentTimes(GetListDataArgs args)
         {
-            if (a.Parameters.IsNullOrEmpty("domainId"))
+            if (args.Parameters.IsNullOrEmpty("domainId"))
                 return new NormalResult<GetListDataResult<ProjectSpentTime>>("缺失domainId参数");
-            var domainId = a.Parameters.GetGuidValue("domainId");
+            var domainId = args.Parameters.GetGuidValue("domainId");
             Guid? userId = null;
-            if (!a.Parameters.IsNullOrEmpty("userId"))
-                userId = a.Parameters.GetGuidValue("userId");
+            if (!args.Parameters.IsNullOrEmpty("userId"))
+                userId = args.Parameters.GetGuidValue("userId");
 
             Guid? organizationId = null;
-            if (!a.Parameters.IsNullOrEmpty("organizationId"))
-                organizationId = a.Parameters.GetGuidValue("organizationId");
+            if (!args.Parameters.IsNullOrEmpty("organizationId"))
+                organizationId = args.Parameters.GetGuidValue("organizationId");
 
             string organizationIdPath = null;
-            if (!a.Parameters.IsNullOrEmpty("organizationIdPath"))
-                organizationIdPath = a.Parameters.GetValue("organizationIdPath");
+            if (!args.Parameters.IsNullOrEmpty("organizationIdPath"))
+                organizationIdPath = args.Parameters.GetValue("organizationIdPath");
 
             DateTime? startDate = null;
-            if (!a.Parameters.IsNullOrEmpty("startDate"))
+            if (!args.Parameters.IsNullOrEmpty("startDate"))
             {
-                var startDateString = a.Parameters.GetValue("startDate");
+                var startDateString = args.Parameters.GetValue("startDate");
                 // DateTime.Parse throws FormatException on an unparseable value rather than
                 // returning an error result.
                 startDate = DateTime.Parse(startDateString);
             }
             DateTime? endDate = null;
-            if (!a.Parameters.IsNullOrEmpty("endDate"))
+            if (!args.Parameters.IsNullOrEmpty("endDate"))
             {
-                var endDateString = a.Parameters.GetValue("endDate");
+                var endDateString = args.Parameters.GetValue("endDate");
                 // Pushes the end date to the last millisecond of that day so the whole day is
                 // included; "2020-05-31" becomes 2020-05-31 23:59:59.999.
                 endDate = DateTime.Parse(endDateString + " 23:59:59.999");
@@ -56,7 +56,7 @@ namespace Melverix.WeeklyReport3.Core
                 query = query.Where(_ => _.WeeklyReport.OrganizationId == organizationId.Value);
             else if (!string.IsNullOrEmpty(organizationIdPath))
                 query = query.Where(_ => _.WeeklyReport.Organization.IdPath.Contains(organizationIdPath));
-            var groupquery = query.GroupBy(_ => new
+            var projectGroups = query.GroupBy(_ => new
             {
                 ProjectId = _.ProjectId,
                 ProjectName = _.Project.Name,
@@ -64,10 +64,10 @@ namespace Melverix.WeeklyReport3.Core
             // Pages over distinct project groups rather than rows, so each page holds whole
             // projects. CurrentPage is 1-based: page 3 with size 20 skips 40 groups. The groups
             // are ordered by project id, so both runs of the page pick the same projects.
-            var s1 = groupquery.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize);
+            var projectPage = projectGroups.Skip((args.PagingInfo.CurrentPage - 1) * args.PagingInfo.PageSize).Take(args.PagingInfo.PageSize);
             // Joins only the paged projects back to the filtered rows, then sums hours per project
             // and task, so task totals are limited to this page's projects.
-            var sub2 = s1
+            var taskQuery = projectPage
                 .Join(query, _ => _.ProjectId, _2 => _2.ProjectId, (_, _2) => new
                 {
                     Project = _,
@@ -86,17 +86,17 @@ namespace Melverix.WeeklyReport3.Core
                     TaskName = _.Key.TaskName,
                     SpentTime = _.Sum(_2 => _2.SpentTime.Value),
                 });
-            var s2 = sub2.ToList();
+            var taskSpentTimes = taskQuery.ToList();
             var list = new List<ProjectSpentTime>();
-            // Enumerating s1 runs the page query again, separately from sub2.
-            foreach (var item in s1)
+            // Enumerating projectPage runs the page query again, separately from taskQuery.
+            foreach (var item in projectPage)
             {
                 var spentTimeItem = new ProjectSpentTime() { ProjectId = item.ProjectId, ProjectName = item.ProjectName };
                 list.Add(spentTimeItem);
             }
             foreach (var item in list)
             {
-                item.TaskList = s2.Where(_ => _.ProjectId == item.ProjectId)
+                item.TaskList = taskSpentTimes.Where(_ => _.ProjectId == item.ProjectId)
                     .Select(_ => new ProjectSpentTime_Task
                     {
                         TaskId = _.TaskId,
@@ -107,9 +107,9 @@ namespace Melverix.WeeklyReport3.Core
                 item.SpentTime = item.TaskList.Sum(_ => _.SpentTime);
             }
             var result = new GetListDataResult<ProjectSpentTime>();
-            result.PagingInfo = new ResultPagingInfo(a.PagingInfo);
+            result.PagingInfo = new ResultPagingInfo(args.PagingInfo);
             // Counts all project groups matching the filters, not just this page.
-            var count = groupquery.Count();
+            var count = projectGroups.Count();
             result.PagingInfo.UpdateTotalCount(count);
             result.Data = list;
             return new NormalResult<GetListDataResult<ProjectSpentTime>> { Data = result };

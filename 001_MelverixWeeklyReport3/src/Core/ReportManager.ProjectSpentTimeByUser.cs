@@ -71,16 +71,16 @@ namespace Melverix.WeeklyReport3.Core
             // the given one.
             if (organizationId.HasValue)
             {
-                query = query.Where(zzbg => zzbg.WeeklyReport.User.OrganizationId == organizationId);
+                query = query.Where(q => q.WeeklyReport.User.OrganizationId == organizationId);
             }
             else if (!string.IsNullOrEmpty(organizationIdPath))
             {
-                query = query.Where(zzbg => zzbg.WeeklyReport.User.Organization.IdPath.Contains(organizationIdPath));
+                query = query.Where(q => q.WeeklyReport.User.Organization.IdPath.Contains(organizationIdPath));
             }
 
             // Projects are ordered by creation time before paging so each page is stable; Distinct
             // removes the repeats that arise when one project has many report items.
-            var orderedProjectQuery = query.Select(zzbg => zzbg.Project)
+            var orderedProjectQuery = query.Select(q => q.Project)
                 .Distinct()
                 .OrderBy(project=>project.CreateTime);
             // CurrentPage is 1-based; page 3 with PageSize 20 skips 40 projects and takes the next
@@ -101,7 +101,7 @@ namespace Melverix.WeeklyReport3.Core
 
             // These filters must stay identical to the ones on the paging query, or the hours
             // shown would not match the projects listed.
-            var tempQuery = dbContext.WeeklyReportItem_Project
+            var userItemQuery = dbContext.WeeklyReportItem_Project
                 .Include(p => p.WeeklyReport)
                 .ThenInclude(p => p.User)
                 .Include(p => p.Project)
@@ -110,38 +110,38 @@ namespace Melverix.WeeklyReport3.Core
                 );
             if (startDate.HasValue)
             {
-                tempQuery = tempQuery.Where(q => q.Date >= startDate.Value);
+                userItemQuery = userItemQuery.Where(q => q.Date >= startDate.Value);
             }
             if (endDate.HasValue)
             {
-                tempQuery = tempQuery.Where(q => q.Date <= endDate.Value);
+                userItemQuery = userItemQuery.Where(q => q.Date <= endDate.Value);
             }
 
             if (organizationId.HasValue)
             {
-                tempQuery = tempQuery.Where(zzbg => zzbg.WeeklyReport.User.OrganizationId == organizationId);
+                userItemQuery = userItemQuery.Where(q => q.WeeklyReport.User.OrganizationId == organizationId);
             }
             else if (!string.IsNullOrEmpty(organizationIdPath))
             {
-                tempQuery = tempQuery.Where(zzbg => zzbg.WeeklyReport.User.Organization.IdPath.Contains(organizationIdPath));
+                userItemQuery = userItemQuery.Where(q => q.WeeklyReport.User.Organization.IdPath.Contains(organizationIdPath));
             }
             // Both sides are loaded into memory before the join, so every matching report item in
             // the domain and range is read, not just those for the current page's projects.
-            var tempGroup = from t in tempQuery.ToList()
+            var userGroups = from t in userItemQuery.ToList()
                             join p in projectList.ToList()
                             on t.ProjectId equals p.Id
                             group t by new { t.WeeklyReport.UserId, t.WeeklyReport.User.Name, t.ProjectId } into tg
                             select new { tg.Key.UserId, UserName = tg.Key.Name, tg.Key.ProjectId, SpentTime = tg.Sum(t => t.SpentTime.Value) };
-            var tempList = tempGroup.ToList();
+            var userSpentTimes = userGroups.ToList();
             foreach (var model in resultList)
             {
-                var tempList2 = tempList.Where(t => t.ProjectId == model.ProjectId);
-                foreach (var temp in tempList2)
+                var projectUserList = userSpentTimes.Where(t => t.ProjectId == model.ProjectId);
+                foreach (var userSpentTime in projectUserList)
                 {
                     var item = new ProjectSpentTimeByUser_UserItem();
-                    item.UserId = temp.UserId;
-                    item.UserName = temp.UserName;
-                    item.SpentTime = temp.SpentTime;
+                    item.UserId = userSpentTime.UserId;
+                    item.UserName = userSpentTime.UserName;
+                    item.SpentTime = userSpentTime.SpentTime;
                     model.UserItemList.Add(item);
                 }
                 // A project's total is the sum of its per-user hours; a project with no users gets

@@ -21,13 +21,13 @@ namespace Melverix.WeeklyReport3.Core
         /// </summary>
         internal NormalResult<GetListDataResult<WeeklyReportSpentTimeGroupByUserAndWeek>> GetSpentTimeByUserAndWeek(GetListDataArgs args)
         {
-            var d = new GetListDataResult<WeeklyReportSpentTimeGroupByUserAndWeek>();
+            var resultData = new GetListDataResult<WeeklyReportSpentTimeGroupByUserAndWeek>();
             
-            var x = dbContext.WeeklyReport.Include(e=>e.Organization).Include(e=>e.User).ThenInclude(e=>e.Organization).Include(e=>e.WeeklyReportItem_Task).ThenInclude(e=>e.Task).Include(e=>e.WeeklyReportItem_Project).ThenInclude(e=>e.Project).AsNoTracking();
+            var query = dbContext.WeeklyReport.Include(e=>e.Organization).Include(e=>e.User).ThenInclude(e=>e.Organization).Include(e=>e.WeeklyReportItem_Task).ThenInclude(e=>e.Task).Include(e=>e.WeeklyReportItem_Project).ThenInclude(e=>e.Project).AsNoTracking();
             if (!args.Parameters.IsNullOrEmpty("userId"))
             {
                 var userId = args.Parameters.GetGuidValue("userId");
-                x = x.Where(e => e.UserId == userId);
+                query = query.Where(e => e.UserId == userId);
             }
             if (!args.Parameters.IsNullOrEmpty("organizationId"))
             {
@@ -41,11 +41,11 @@ namespace Melverix.WeeklyReport3.Core
                 {
                     // Scope 0 matches the unit and every descendant by searching the
                     // organization's IdPath text for this id.
-                    x = x.Where(e =>e.User.Organization.IdPath.Contains(organizationId.ToString()));
+                    query = query.Where(e =>e.User.Organization.IdPath.Contains(organizationId.ToString()));
                 }
                 else if (scope == 1)
                 {
-                    x = x.Where(e=>e.User.Organization.Id == organizationId);
+                    query = query.Where(e=>e.User.Organization.Id == organizationId);
                 }
                 else
                 {
@@ -57,44 +57,44 @@ namespace Melverix.WeeklyReport3.Core
                 var startYear = args.Parameters.GetIntValue("startYear");
                 // A month bound limits only its own year, so 2023-11 to 2024-02 keeps December
                 // and January; without a year it limits every year.
-                x = x.Where(e => e.Year >= startYear);
+                query = query.Where(e => e.Year >= startYear);
             }
             if (!args.Parameters.IsNullOrEmpty("startMonth"))
             {
                 var startMonth = args.Parameters.GetIntValue("startMonth");
                 var startYear = args.Parameters.IsNullOrEmpty("startYear") ? int.MaxValue : args.Parameters.GetIntValue("startYear");
-                x = x.Where(e => e.Year > startYear || e.Month >= startMonth);
+                query = query.Where(e => e.Year > startYear || e.Month >= startMonth);
             }
             if (!args.Parameters.IsNullOrEmpty("endYear"))
             {
                 var endYear = args.Parameters.GetIntValue("endYear");
-                x = x.Where(e => e.Year <= endYear);
+                query = query.Where(e => e.Year <= endYear);
             }
             if (!args.Parameters.IsNullOrEmpty("endMonth"))
             {
                 var endMonth = args.Parameters.GetIntValue("endMonth");
                 var endYear = args.Parameters.IsNullOrEmpty("endYear") ? int.MinValue : args.Parameters.GetIntValue("endYear");
-                x = x.Where(e => e.Year < endYear || e.Month <= endMonth);
+                query = query.Where(e => e.Year < endYear || e.Month <= endMonth);
             }
 
             // Ordering by Monday before grouping keeps each user's rows in week order and fixes
             // the order users first appear in, which the paging depends on.
-            var y = x.OrderBy(e => e.Monday).ToList();
-            var gp = ToSpentTimes(y);
+            var reports = query.OrderBy(e => e.Monday).ToList();
+            var spentTimes = ToSpentTimes(reports);
 
-            var userIds = gp.GroupBy(e => e.UserId).Select(e => e.Key).ToList();
+            var userIds = spentTimes.GroupBy(e => e.UserId).Select(e => e.Key).ToList();
 
-            d.PagingInfo = new ResultPagingInfo(args.PagingInfo);
+            resultData.PagingInfo = new ResultPagingInfo(args.PagingInfo);
             // Total count is the number of distinct users, e.g. 23 users with page size 10 gives
             // three pages, the last holding 3.
             var totalCount = userIds.Count();
-            d.PagingInfo.UpdateTotalCount(totalCount);
-            var userIds2 = userIds.Skip((d.PagingInfo.CurrentPage - 1) * d.PagingInfo.PageSize).Take(d.PagingInfo.PageSize).ToList();
+            resultData.PagingInfo.UpdateTotalCount(totalCount);
+            var pageUserIds = userIds.Skip((resultData.PagingInfo.CurrentPage - 1) * resultData.PagingInfo.PageSize).Take(resultData.PagingInfo.PageSize).ToList();
 
             var list = new List<WeeklyReportSpentTimeGroupByUserAndWeek>();
-            foreach (var userId in userIds2)
+            foreach (var userId in pageUserIds)
             {
-                var userWeeklyReportSpentTimes = gp.Where(e=>e.UserId == userId).ToList();
+                var userWeeklyReportSpentTimes = spentTimes.Where(e=>e.UserId == userId).ToList();
 
                 var item = new WeeklyReportSpentTimeGroupByUserAndWeek();
                 item.UserId = userId;
@@ -105,9 +105,9 @@ namespace Melverix.WeeklyReport3.Core
                 list.Add(item);
             }
 
-            d.Data = list;
+            resultData.Data = list;
 
-            return new NormalResult<GetListDataResult<WeeklyReportSpentTimeGroupByUserAndWeek>> { Data = d };
+            return new NormalResult<GetListDataResult<WeeklyReportSpentTimeGroupByUserAndWeek>> { Data = resultData };
         }
     }
 }

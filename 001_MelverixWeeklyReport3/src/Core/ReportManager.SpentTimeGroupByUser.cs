@@ -15,7 +15,7 @@ namespace Melverix.WeeklyReport3.Core
         /// project over all matching weekly reports, plus project share of all hours spent and
         /// overtime against a 40-hour week.
         /// </summary>
-        internal NormalResult<GetListDataResult<WeeklyReportSpentTimeGroupByUser>> GetSpentTimeGroupByUser(Melverix.WeeklyReport3.ApiContract.GetListDataArgs args)
+        internal NormalResult<GetListDataResult<WeeklyReportSpentTimeGroupByUser>> GetSpentTimeGroupByUser(GetListDataArgs args)
         {
             Guid domainId;
 

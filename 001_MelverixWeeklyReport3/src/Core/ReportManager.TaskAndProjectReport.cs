@@ -8,28 +8,28 @@ namespace Melverix.WeeklyReport3.Core
 {
     public partial class ReportManager
     {
-        internal NormalResult<TaskReportData> GetTaskReport(ParametersContainer p)
+        internal NormalResult<TaskReportData> GetTaskReport(ParametersContainer parameters)
         {
             // A missing task id returns an error result instead of throwing; date bounds are both
             // optional.
-            if (p.IsNullOrEmpty("taskid"))
+            if (parameters.IsNullOrEmpty("taskid"))
             {
                 return new NormalResult<TaskReportData>("taskid不能为空");
             }
-            var taskId = p.GetGuidValue("taskid");
+            var taskId = parameters.GetGuidValue("taskid");
             DateTime? startDate = null;
-            if (!p.IsNullOrEmpty("startdate"))
+            if (!parameters.IsNullOrEmpty("startdate"))
             {
-                var v = p.GetValue("startdate");
-                startDate = DateTime.Parse(v);
+                var value = parameters.GetValue("startdate");
+                startDate = DateTime.Parse(value);
             }
             DateTime? endDate = null;
-            if (!p.IsNullOrEmpty("enddate"))
+            if (!parameters.IsNullOrEmpty("enddate"))
             {
-                var v = p.GetValue("enddate");
+                var value = parameters.GetValue("enddate");
                 // The end date gets 23:59:59 appended so the range includes every entry on that
                 // final day; a bare date would parse as midnight and drop that day's hours.
-                endDate = DateTime.Parse(v + " 23:59:59");
+                endDate = DateTime.Parse(value + " 23:59:59");
             }
             // Entries without logged time are excluded so the sum counts only recorded hours.
             IQueryable<WeeklyReportItem_Task> query = dbContext.WeeklyReportItem_Task.AsNoTracking().Where(x => x.SpentTime != null && x.TaskId == taskId);
@@ -49,24 +49,24 @@ namespace Melverix.WeeklyReport3.Core
             };
         }
     
-        internal NormalResult<ProjectReportData> GetProjectReport(ParametersContainer p)
+        internal NormalResult<ProjectReportData> GetProjectReport(ParametersContainer parameters)
         {
             // The project counterpart of GetTaskReport: total recorded hours of one project,
             // with optional date bounds.
-            if (p.IsNullOrEmpty("projectId"))
+            if (parameters.IsNullOrEmpty("projectId"))
             {
                 return new NormalResult<ProjectReportData>("projectId不能为空");
             }
-            var projectId = p.GetGuidValue("projectId");
+            var projectId = parameters.GetGuidValue("projectId");
             IQueryable<WeeklyReportItem_Project> query = dbContext.WeeklyReportItem_Project.AsNoTracking().Where(x => x.SpentTime != null && x.ProjectId == projectId);
-            if (!p.IsNullOrEmpty("startDate"))
+            if (!parameters.IsNullOrEmpty("startDate"))
             {
-                var startDate = DateTime.Parse(p.GetValue("startDate"));
+                var startDate = DateTime.Parse(parameters.GetValue("startDate"));
                 query = query.Where(x => x.Date >= startDate);
             }
-            if (!p.IsNullOrEmpty("endDate"))
+            if (!parameters.IsNullOrEmpty("endDate"))
             {
-                var endDate = DateTime.Parse(p.GetValue("endDate") + " 23:59:59");
+                var endDate = DateTime.Parse(parameters.GetValue("endDate") + " 23:59:59");
                 query = query.Where(x => x.Date <= endDate);
             }
             var data = new ProjectReportData();

@@ -15,45 +15,45 @@ namespace Melverix.WeeklyReport3.Core
         /// organisation and date filters; the total count covers all matching tasks, not just the
         /// page.
         /// </summary>
-        internal NormalResult<GetListDataResult<TaskSpentTime>> GetTaskSpentTimeReport(GetListDataArgs a)
+        internal NormalResult<GetListDataResult<TaskSpentTime>> GetTaskSpentTimeReport(GetListDataArgs args)
         {
             // DomainId is the only required parameter; without it an error result is returned and
             // no query runs.
-            if (a.Parameters.IsNullOrEmpty("DomainId"))
+            if (args.Parameters.IsNullOrEmpty("DomainId"))
             {
                 return new NormalResult<GetListDataResult<TaskSpentTime>>("DomainId参数缺失！");
             }
 
-            var domainId = a.Parameters.GetGuidValue("DomainId");
+            var domainId = args.Parameters.GetGuidValue("DomainId");
             Guid? userId = null;
-            if (!a.Parameters.IsNullOrEmpty("UserId"))
+            if (!args.Parameters.IsNullOrEmpty("UserId"))
             {
-                userId = a.Parameters.GetGuidValue("UserId");
+                userId = args.Parameters.GetGuidValue("UserId");
             }
 
             Guid? organizationId = null;
-            if (!a.Parameters.IsNullOrEmpty("OrganizationId"))
+            if (!args.Parameters.IsNullOrEmpty("OrganizationId"))
             {
-                organizationId = a.Parameters.GetGuidValue("OrganizationId");
+                organizationId = args.Parameters.GetGuidValue("OrganizationId");
             }
             string organizationIdPath = null;
-            if (!a.Parameters.IsNullOrEmpty("OrganizationIdPath"))
+            if (!args.Parameters.IsNullOrEmpty("OrganizationIdPath"))
             {
-                organizationIdPath = a.Parameters.GetValue("OrganizationIdPath");
+                organizationIdPath = args.Parameters.GetValue("OrganizationIdPath");
             }
 
             DateTime? startDate = null;
 
-            if (!a.Parameters.IsNullOrEmpty("StartDate"))
+            if (!args.Parameters.IsNullOrEmpty("StartDate"))
             {
-                var startDateString = a.Parameters.GetValue("StartDate");
+                var startDateString = args.Parameters.GetValue("StartDate");
                 startDate = DateTime.Parse(startDateString);
             }
 
             DateTime? endDate = null;
-            if (!a.Parameters.IsNullOrEmpty("EndDate"))
+            if (!args.Parameters.IsNullOrEmpty("EndDate"))
             {
-                var endDateString = a.Parameters.GetValue("EndDate");
+                var endDateString = args.Parameters.GetValue("EndDate");
                 // The end date is pushed to 23:59:59 so items on the last day are included, e.g.
                 // "2020-03-31" becomes 2020-03-31 23:59:59.
                 endDate = DateTime.Parse(endDateString + " 23:59:59");
@@ -94,7 +94,7 @@ namespace Melverix.WeeklyReport3.Core
             // per page however many items it has.
             var groups = taskItemQuery.GroupBy(item => new { item.TaskId, TaskName = item.Task.Name }).Select(item => item.Key).OrderBy(item => item.TaskId);
             // CurrentPage is 1-based: page 2 with PageSize 20 skips 20 tasks, in task id order.
-            var groupsPage = groups.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize).Take(a.PagingInfo.PageSize);
+            var groupsPage = groups.Skip((args.PagingInfo.CurrentPage - 1) * args.PagingInfo.PageSize).Take(args.PagingInfo.PageSize);
 
             // The page of task keys is joined back to the filtered items so only those tasks'
             // hours are summed, under the same filters.
@@ -117,16 +117,16 @@ namespace Melverix.WeeklyReport3.Core
 
 
 
-            GetListDataResult<TaskSpentTime> r = new GetListDataResult<TaskSpentTime>();
-            r.PagingInfo = new ResultPagingInfo(a.PagingInfo);
+            GetListDataResult<TaskSpentTime> resultData = new GetListDataResult<TaskSpentTime>();
+            resultData.PagingInfo = new ResultPagingInfo(args.PagingInfo);
 
 
             // Counts distinct tasks across all pages, using the unpaged groups query.
             var totalCount = groups.Count();
-            r.PagingInfo.UpdateTotalCount(totalCount);
-            r.Data = result;
+            resultData.PagingInfo.UpdateTotalCount(totalCount);
+            resultData.Data = result;
 
-            return new NormalResult<GetListDataResult<TaskSpentTime>> { Data = r };
+            return new NormalResult<GetListDataResult<TaskSpentTime>> { Data = resultData };
         }
     }
 }

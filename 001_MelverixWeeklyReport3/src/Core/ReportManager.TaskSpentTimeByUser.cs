@@ -17,74 +17,74 @@ namespace Melverix.WeeklyReport3.Core
         ///     获取任务花费时间（按员工展示）
         /// </summary>
         internal NormalResult<GetListDataResult<TaskSpentTimeByUser>> GetTaskSpentTimeByUser(
-            GetListDataArgs a)
+            GetListDataArgs args)
         {
             // Only domainId is required; every other filter is optional and is applied only when
             // its parameter is present and non-empty.
-            if (a.Parameters.IsNullOrEmpty("domainId"))
+            if (args.Parameters.IsNullOrEmpty("domainId"))
                 return new NormalResult<GetListDataResult<TaskSpentTimeByUser>>("没有指定参数 domainId !");
-            var x = new
+            var filter = new
             {
-                domainId = a.Parameters.GetGuidValue("domainId"),
+                domainId = args.Parameters.GetGuidValue("domainId"),
                 startDate = (DateTime?) null,
                 endDate = (DateTime?) null,
                 organizationId = (Guid?) null,
                 organizationIdPath = (string) null,
             };
-            // Anonymous types are immutable, so each optional filter rebuilds x with every other
+            // Anonymous types are immutable, so each optional filter rebuilds filter with every other
             // field carried over unchanged.
-            if (!a.Parameters.IsNullOrEmpty("startDate"))
+            if (!args.Parameters.IsNullOrEmpty("startDate"))
             {
-                var value0 = a.Parameters.GetValue("startDate");
-                x = new {x.domainId, startDate = (DateTime?) DateTime.Parse(value0), x.endDate, x.organizationId, x.organizationIdPath};
+                var startDateString = args.Parameters.GetValue("startDate");
+                filter = new {filter.domainId, startDate = (DateTime?) DateTime.Parse(startDateString), filter.endDate, filter.organizationId, filter.organizationIdPath};
             }
-            if (!a.Parameters.IsNullOrEmpty("endDate"))
+            if (!args.Parameters.IsNullOrEmpty("endDate"))
             {
-                var value1 = a.Parameters.GetValue("endDate");
+                var endDateString = args.Parameters.GetValue("endDate");
                 // The time is appended so a date-only endDate covers that whole day, e.g.
                 // "2020-03-01" becomes 2020-03-01 23:59:59.999; a value that already has a time
                 // part would make Parse fail.
-                x = new
+                filter = new
                 {
-                    x.domainId, x.startDate, endDate = (DateTime?) DateTime.Parse(value1 + " 23:59:59.999"), x.organizationId,
-                    x.organizationIdPath
+                    filter.domainId, filter.startDate, endDate = (DateTime?) DateTime.Parse(endDateString + " 23:59:59.999"), filter.organizationId,
+                    filter.organizationIdPath
                 };
             }
-            if (!a.Parameters.IsNullOrEmpty("organizationId"))
+            if (!args.Parameters.IsNullOrEmpty("organizationId"))
             {
-                x = new {x.domainId, x.startDate, x.endDate, organizationId = (Guid?) a.Parameters.GetGuidValue("organizationId"), x.organizationIdPath};
+                filter = new {filter.domainId, filter.startDate, filter.endDate, organizationId = (Guid?) args.Parameters.GetGuidValue("organizationId"), filter.organizationIdPath};
             }
-            if (!a.Parameters.IsNullOrEmpty("organizationIdPath"))
+            if (!args.Parameters.IsNullOrEmpty("organizationIdPath"))
             {
-                x = new {x.domainId, x.startDate, x.endDate, x.organizationId, organizationIdPath = a.Parameters.GetValue("organizationIdPath")};
+                filter = new {filter.domainId, filter.startDate, filter.endDate, filter.organizationId, organizationIdPath = args.Parameters.GetValue("organizationIdPath")};
             }
 
             var query = from t in dbContext.WeeklyReportItem_Task
-                where (t.DomainId == x.domainId) && t.SpentTime.HasValue
+                where (t.DomainId == filter.domainId) && t.SpentTime.HasValue
                 select t;
-            if (x.startDate != null)
-                query = from t in query where t.Date >= x.startDate.Value select t;
-            if (x.endDate != null)
-                query = from t in query where t.Date <= x.endDate.Value select t;
+            if (filter.startDate != null)
+                query = from t in query where t.Date >= filter.startDate.Value select t;
+            if (filter.endDate != null)
+                query = from t in query where t.Date <= filter.endDate.Value select t;
             // organizationId takes precedence: when both are given, organizationIdPath is ignored.
             // The path filter is a substring match, so it also takes in units whose IdPath merely
             // contains the given path.
-            if (x.organizationId != null)
+            if (filter.organizationId != null)
                 query = from t in query
-                    where t.WeeklyReport.User.OrganizationId == x.organizationId
+                    where t.WeeklyReport.User.OrganizationId == filter.organizationId
                     select t;
-            else if (!string.IsNullOrEmpty(x.organizationIdPath))
+            else if (!string.IsNullOrEmpty(filter.organizationIdPath))
                 query = from t in query
-                    where t.WeeklyReport.User.Organization.IdPath.Contains(x.organizationIdPath)
+                    where t.WeeklyReport.User.Organization.IdPath.Contains(filter.organizationIdPath)
                     select t;
 
             // Paging applies to distinct tasks, not report items, so a page holds PageSize tasks
             // however many items each has. Ordering by CreateTime keeps Skip/Take stable between
             // pages, e.g. page 3 of size 20 skips 60 tasks.
-            var query0 = (from t in query select t.Task).Distinct();
-            var query1 = from t in query0 orderby t.CreateTime select t;
-            var newTaskList = query1.Skip((a.PagingInfo.CurrentPage - 1) * a.PagingInfo.PageSize)
-                .Take(a.PagingInfo.PageSize).ToList();
+            var tasks = (from t in query select t.Task).Distinct();
+            var orderedTasks = from t in tasks orderby t.CreateTime select t;
+            var newTaskList = orderedTasks.Skip((args.PagingInfo.CurrentPage - 1) * args.PagingInfo.PageSize)
+                .Take(args.PagingInfo.PageSize).ToList();
 
             var taskList = new List<TaskSpentTimeByUser>();
             foreach (var t in newTaskList)
@@ -97,26 +97,26 @@ namespace Melverix.WeeklyReport3.Core
 
             // These filters must stay identical to those on query, or the per-user times would be
             // drawn from a different set of items than the tasks on the page.
-            var query2 = from t in dbContext.WeeklyReportItem_Task.Include(r => r.WeeklyReport)
+            var itemQuery = from t in dbContext.WeeklyReportItem_Task.Include(r => r.WeeklyReport)
                     .ThenInclude(r => r.User).Include(r => r.Task)
-                where (t.DomainId == x.domainId) && t.SpentTime.HasValue
+                where (t.DomainId == filter.domainId) && t.SpentTime.HasValue
                 select t;
-            if (x.startDate != null)
-                query2 = from t in query2 where t.Date >= x.startDate.Value select t;
-            if (x.endDate != null)
-                query2 = from t in query2 where t.Date <= x.endDate.Value select t;
-            if (x.organizationId != null)
-                query2 = from t in query2
-                    where t.WeeklyReport.User.OrganizationId == x.organizationId
+            if (filter.startDate != null)
+                itemQuery = from t in itemQuery where t.Date >= filter.startDate.Value select t;
+            if (filter.endDate != null)
+                itemQuery = from t in itemQuery where t.Date <= filter.endDate.Value select t;
+            if (filter.organizationId != null)
+                itemQuery = from t in itemQuery
+                    where t.WeeklyReport.User.OrganizationId == filter.organizationId
                     select t;
-            else if (!string.IsNullOrEmpty(x.organizationIdPath))
-                query2 = from t in query2
-                    where t.WeeklyReport.User.Organization.IdPath.Contains(x.organizationIdPath)
+            else if (!string.IsNullOrEmpty(filter.organizationIdPath))
+                itemQuery = from t in itemQuery
+                    where t.WeeklyReport.User.Organization.IdPath.Contains(filter.organizationIdPath)
                     select t;
 
             // The join runs in memory after ToList, keeping only items whose task is on the
             // current page; all matching items for the tenant are loaded first.
-            var itemWeeklyReportGroups = from t in query2.ToList().Join(newTaskList.ToList(),
+            var itemWeeklyReportGroups = from t in itemQuery.ToList().Join(newTaskList.ToList(),
                     (writ) => writ.TaskId, (t) => t.Id, (writ, t) => new {WeeklyReportItem_Task = writ, Task = t})
                 group t.WeeklyReportItem_Task by new
                 {
@@ -152,10 +152,10 @@ namespace Melverix.WeeklyReport3.Core
             }
 
             var queryResult = new GetListDataResult<TaskSpentTimeByUser>();
-            queryResult.PagingInfo = new ResultPagingInfo(a.PagingInfo);
+            queryResult.PagingInfo = new ResultPagingInfo(args.PagingInfo);
             // The total counts distinct tasks over the full filtered set, not only the current
             // page.
-            var totalCount = query1.Count();
+            var totalCount = orderedTasks.Count();
             queryResult.PagingInfo.UpdateTotalCount(totalCount);
             queryResult.Data = taskList;
 

@@ -8,24 +8,24 @@ namespace Melverix.WeeklyReport3.Core
 {
     public partial class ReportManager
     {
-        internal NormalResult<UserReportData> GetUserReport(ParametersContainer @params)
+        internal NormalResult<UserReportData> GetUserReport(ParametersContainer parameters)
         {
-            if (@params.IsNullOrEmpty(AttributeNames.UserId))
+            if (parameters.IsNullOrEmpty(AttributeNames.UserId))
                 return new NormalResult<UserReportData>("用户Id不能为空。");
-            var userId = @params.GetGuidValue(AttributeNames.UserId);
+            var userId = parameters.GetGuidValue(AttributeNames.UserId);
             DateTime? startDate = null;
-            if (!@params.IsNullOrEmpty(AttributeNames.UserReportData_StartDate))
+            if (!parameters.IsNullOrEmpty(AttributeNames.UserReportData_StartDate))
             {
-                var value = @params.GetValue(AttributeNames.UserReportData_StartDate);
+                var value = parameters.GetValue(AttributeNames.UserReportData_StartDate);
                 // A date-only value parses to midnight, so the start day is included in full.
                 // DateTime.Parse throws on text it cannot read and uses the current culture.
                 startDate = DateTime.Parse(value);
             }
 
             DateTime? endDate = null;
-            if (!@params.IsNullOrEmpty(AttributeNames.UserReportData_EndDate))
+            if (!parameters.IsNullOrEmpty(AttributeNames.UserReportData_EndDate))
             {
-                var value = @params.GetValue(AttributeNames.UserReportData_EndDate);
+                var value = parameters.GetValue(AttributeNames.UserReportData_EndDate);
                 // Append the last second of the day so the end date counts the whole day. This
                 // assumes the value is a date with no time part, since a value that already has a
                 // time would not parse.

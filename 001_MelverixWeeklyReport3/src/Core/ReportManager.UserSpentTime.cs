@@ -14,24 +14,24 @@ namespace Melverix.WeeklyReport3.Core
         /// <summary>
         /// 用户所有任务及项目所花时间累加求和
         /// </summary>
-        internal NormalResult<GetListDataResult<UserSpentTime>> BuildUserSpentTimeReport(GetListDataArgs a)
+        internal NormalResult<GetListDataResult<UserSpentTime>> BuildUserSpentTimeReport(GetListDataArgs args)
         {
             // domainId is required because every item query is scoped to that domain.
-            if (a.Parameters.IsNullOrEmpty("domainId"))
+            if (args.Parameters.IsNullOrEmpty("domainId"))
             {
                 return new NormalResult<GetListDataResult<UserSpentTime>>("内部错误-用户个人统计-domainId不能为空");
             }
 
             // 获取用户
-            NormalResult<GetListDataResult<User>> users_2 = userManager.GetUserList(a);
+            NormalResult<GetListDataResult<User>> userResult = userManager.GetUserList(args);
             // If the user lookup fails, its message is returned unchanged and no report is built.
-            if (users_2.Successful == false)
+            if (userResult.Successful == false)
             {
-                return new NormalResult<GetListDataResult<UserSpentTime>>(users_2.Message);
+                return new NormalResult<GetListDataResult<UserSpentTime>>(userResult.Message);
             }
-            List<User> users = users_2.Data.Data;
+            List<User> users = userResult.Data.Data;
 
-            List<UserSpentTime> userList_result = new List<UserSpentTime>();
+            List<UserSpentTime> userSpentTimes = new List<UserSpentTime>();
 
             //赋值基本信息
             foreach (User user in users)
@@ -42,47 +42,47 @@ namespace Melverix.WeeklyReport3.Core
                 userSpentTime.OrganizationId = user.OrganizationId;
                 // Each user's Organization must be loaded and non-null here.
                 userSpentTime.OrganizationName = user.Organization.Name;
-                userList_result.Add(userSpentTime);
+                userSpentTimes.Add(userSpentTime);
             }
 
-            Guid domainId = a.Parameters.GetGuidValue("domainId");
+            Guid domainId = args.Parameters.GetGuidValue("domainId");
 
             DateTime? startDate = null;
-            if (!a.Parameters.IsNullOrEmpty("startDate"))
+            if (!args.Parameters.IsNullOrEmpty("startDate"))
             {
-                string startDateString = a.Parameters.GetValue("startDate");
+                string startDateString = args.Parameters.GetValue("startDate");
                 // DateTime.Parse throws FormatException on text it cannot read. The start date is
                 // an inclusive lower bound.
                 startDate = DateTime.Parse(startDateString);
             }
 
             DateTime? endDate = null;
-            if (!a.Parameters.IsNullOrEmpty("endDate"))
+            if (!args.Parameters.IsNullOrEmpty("endDate"))
             {
-                string endDateString = a.Parameters.GetValue("endDate");
+                string endDateString = args.Parameters.GetValue("endDate");
                 // The time is appended so the whole end day is included. For example, "2020-03-06"
                 // becomes 2020-03-06 23:59:59, so entries dated on that day still match.
                 endDate = DateTime.Parse(endDateString + " 23:59:59");
             }
 
             // 获取任务是查询条件
-            var t = dbContext.WeeklyReportItem_Task
+            var taskQuery = dbContext.WeeklyReportItem_Task
                 .Include(a => a.WeeklyReport)
                 .Include(a => a.Task)
                 .Where(a => a.DomainId == domainId && a.SpentTime.HasValue);
 
             if (startDate.HasValue)
             {
-                t = t.Where(a => a.Date >= startDate.Value);
+                taskQuery = taskQuery.Where(a => a.Date >= startDate.Value);
             }
             if (endDate.HasValue)
             {
-                t = t.Where(a => a.Date <= endDate.Value);
+                taskQuery = taskQuery.Where(a => a.Date <= endDate.Value);
             }
 
             // 查询出来的任务列表
             var taskList = users
-                .Join(t, a => a.Id, b => b.WeeklyReport.UserId, (a, b) => new { user = a, task = b })
+                .Join(taskQuery, a => a.Id, b => b.WeeklyReport.UserId, (a, b) => new { user = a, task = b })
                 .GroupBy(a => new { userId = a.user.Id, TaskId = a.task.Task.Id, TaskName = a.task.Task.Name }, a => a.task)
                 .Select(a => new
                 {
@@ -94,7 +94,7 @@ namespace Melverix.WeeklyReport3.Core
                 .ToList();
 
             //员工任务数据处理
-            foreach (UserSpentTime item in userList_result)
+            foreach (UserSpentTime item in userSpentTimes)
             {
                 item.UserSpentTime_Task = new List<UserSpentTime_Task>();
                 var list = taskList.Where(a => a.UserId == item.UserId);
@@ -113,7 +113,7 @@ namespace Melverix.WeeklyReport3.Core
             }
 
             // 获取项目是查询条件
-            var p = dbContext.WeeklyReportItem_Project
+            var projectQuery = dbContext.WeeklyReportItem_Project
                 .Include(a => a.WeeklyReport)
                 .Include(a => a.Project)
                .Where(a => a.DomainId == domainId && a.SpentTime.HasValue);
@@ -122,16 +122,16 @@ namespace Melverix.WeeklyReport3.Core
             // the same period.
             if (startDate.HasValue)
             {
-                p = p.Where(a => a.Date >= startDate.Value);
+                projectQuery = projectQuery.Where(a => a.Date >= startDate.Value);
             }
             if (endDate.HasValue)
             {
-                p = p.Where(a => a.Date <= endDate.Value);
+                projectQuery = projectQuery.Where(a => a.Date <= endDate.Value);
             }
 
             // 查询出来的项目列表
             var projectList = users
-                  .Join(p, a => a.Id, b => b.WeeklyReport.UserId, (a, b) => new { user = a, project = b })
+                  .Join(projectQuery, a => a.Id, b => b.WeeklyReport.UserId, (a, b) => new { user = a, project = b })
                   .GroupBy(a => new { userId = a.user.Id, ProjectId = a.project.Project.Id, ProjectName = a.project.Project.Name }, a => a.project)
                   .Select(a => new
                   {
@@ -143,7 +143,7 @@ namespace Melverix.WeeklyReport3.Core
                   .ToList();
 
             //员工项目数据处理
-            foreach (UserSpentTime item in userList_result)
+            foreach (UserSpentTime item in userSpentTimes)
             {
                 item.UserSpentTime_Project = new List<UserSpentTime_Project>();
                 var list = projectList.Where(a => a.UserId == item.UserId);
@@ -161,22 +161,22 @@ namespace Melverix.WeeklyReport3.Core
             }
 
             //员工时间数据总和处理
-            foreach (UserSpentTime item in userList_result)
+            foreach (UserSpentTime item in userSpentTimes)
             {
                 // This runs only after both subtotals are set for every user. Each total is the
                 // task subtotal plus the project subtotal.
                 item.TotalSpentTime = item.UserSpentTime_Task_SpentTime + item.UserSpentTime_Project_SpentTime;
             } 
 
-            GetListDataResult<UserSpentTime> list_result = new GetListDataResult<UserSpentTime>();
-            list_result.Data = userList_result;
+            GetListDataResult<UserSpentTime> listResult = new GetListDataResult<UserSpentTime>();
+            listResult.Data = userSpentTimes;
             // The paging comes from the user query, so pages follow the user list and not the
             // report rows.
-            list_result.PagingInfo = users_2.Data.PagingInfo;
+            listResult.PagingInfo = userResult.Data.PagingInfo;
 
             NormalResult<GetListDataResult<UserSpentTime>> result = new NormalResult<GetListDataResult<UserSpentTime>>()
             {
-                Data = list_result,
+                Data = listResult,
             };
             return result;
         }

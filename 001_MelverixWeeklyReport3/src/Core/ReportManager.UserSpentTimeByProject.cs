@@ -43,18 +43,18 @@ namespace Melverix.WeeklyReport3.Core
             if (endDate.HasValue)
                 entities = entities.Where(m => m.Date <= endDate.Value);
 
-            var ids = entities
+            var userGroups = entities
                 .GroupBy(m => new { UserId = m.WeeklyReport.UserId, UserName = m.WeeklyReport.User.Name, OrganizationId = m.WeeklyReport.OrganizationId, OrganizationName = m.WeeklyReport.Organization.Name })
                 .Select(m => m.Key)
                 .OrderBy(m => m.UserId).ThenBy(m => m.OrganizationId);
 
             // Pages over person and department pairs, not over booked rows, so one row can span
             // many tasks. Page 3 with size 20 skips 40 pairs, in id order, and takes the next 20.
-            var data = ids.Skip((args.PagingInfo.CurrentPage - 1) * args.PagingInfo.PageSize).Take(args.PagingInfo.PageSize);
+            var userPage = userGroups.Skip((args.PagingInfo.CurrentPage - 1) * args.PagingInfo.PageSize).Take(args.PagingInfo.PageSize);
 
             // The paged pairs are joined back to the filtered bookings on user and department, so
             // task sums cover only the pairs on this page.
-            var data2 = data.
+            var taskSpentTimes = userPage.
                 Join(
                   entities,
                   o => new { UserId = o.UserId, OrganizationId = o.OrganizationId },
@@ -84,11 +84,11 @@ namespace Melverix.WeeklyReport3.Core
                  }).ToList();
 
 
-            // data is still a query, so this loop runs it again against the database, apart from
+            // userPage is still a query, so this loop runs it again against the database, apart from
             // the join above.
-            List<UserSpentTimeGroupByProject> data3 = new List<UserSpentTimeGroupByProject>();
+            List<UserSpentTimeGroupByProject> userSpentTimes = new List<UserSpentTimeGroupByProject>();
 
-            foreach (var o in data)
+            foreach (var o in userPage)
             {
                 UserSpentTimeGroupByProject item = new UserSpentTimeGroupByProject()
                 {
@@ -97,14 +97,14 @@ namespace Melverix.WeeklyReport3.Core
                     OrganizationId = o.OrganizationId,
                     OrganizationName = o.OrganizationName,
                 };
-                data3.Add(item);
+                userSpentTimes.Add(item);
             }
 
 
-            // data2 is already in memory, so this matching per pair adds no database round trips.
-            foreach (var item in data3)
+            // taskSpentTimes is already in memory, so this matching per pair adds no database round trips.
+            foreach (var item in userSpentTimes)
             {
-                item.Task = data2.Where(m => m.UserId == item.UserId
+                item.Task = taskSpentTimes.Where(m => m.UserId == item.UserId
                    && m.OrganizationId == item.OrganizationId)
                    .Select(m => new UserSpentTimeGroupByProject_Task()
                    {
@@ -125,9 +125,9 @@ namespace Melverix.WeeklyReport3.Core
 
             // The total counts every person and department pair over the whole filtered range, not
             // just this page. With no matching bookings it is 0 and Data is an empty list.
-            var total = ids.Count();
+            var total = userGroups.Count();
             result.PagingInfo.UpdateTotalCount(total);
-            result.Data = data3;
+            result.Data = userSpentTimes;
 
             return new NormalResult<GetListDataResult<UserSpentTimeGroupByProject>> { Data = result };
         }

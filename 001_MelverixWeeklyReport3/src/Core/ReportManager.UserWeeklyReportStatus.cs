@@ -47,9 +47,9 @@ namespace Melverix.WeeklyReport3.Core
 
             #region 生成匹配数据列表
 
-            int p_year = parameters.GetIntValue("year");
-            int p_month = parameters.GetIntValue("month");
-            var weekList = DateTimeHelper.GetWeekListOfMonth(p_year, p_month);
+            int year = parameters.GetIntValue("year");
+            int month = parameters.GetIntValue("month");
+            var weekList = DateTimeHelper.GetWeekListOfMonth(year, month);
 
             var weekOfYearList = weekList.Select(a => a.WeekOfYear).ToArray();
 
@@ -57,8 +57,8 @@ namespace Melverix.WeeklyReport3.Core
             foreach (var weekItem in weekList)
             {
                 var statusItem = new UserWeeklyReportStatus();
-                statusItem.Year = p_year;
-                statusItem.Month = p_month;
+                statusItem.Year = year;
+                statusItem.Month = month;
                 statusItem.WeekOfYear = weekItem.WeekOfYear;
                 statusItem.Monday = weekItem.Monday;
                 statusItem.Sunday = weekItem.Sunday;
@@ -70,7 +70,7 @@ namespace Melverix.WeeklyReport3.Core
 
             // Weeks are matched by year plus week-of-year only, so a week that spans a year
             // boundary is looked up under the requested year.
-            var reports = dbContext.WeeklyReport.Where(a => a.Year == p_year && weekOfYearList.Contains(a.WeekOfYear)).AsNoTracking();
+            var reports = dbContext.WeeklyReport.Where(a => a.Year == year && weekOfYearList.Contains(a.WeekOfYear)).AsNoTracking();
 
             if (!parameters.IsNullOrEmpty("organizationId"))
             {

@@ -39,7 +39,7 @@ namespace Melverix.WeeklyReport3.Core
         /// </summary>
         internal NormalResult<WeeklyReportSpentTime> GetWeeklyReportSpentTime(GetWeeklyReportByUserArgs args)
         {
-            List<Models.WeeklyReport> l;
+            List<Models.WeeklyReport> reports;
             //包含连接的机构表
             var query = dbContext.WeeklyReport.Include(p => p.Organization)
                 //包含连接的用户表
@@ -53,10 +53,10 @@ namespace Melverix.WeeklyReport3.Core
                 //筛选用户id和年份
                 .Where(p => p.UserId == args.UserId && p.Year == args.Year && p.WeekOfYear == args.WeekOfYear);
 
-            l = query.ToList();
+            reports = query.ToList();
 
-            var r = ToSpentTimes(l);
-            return new NormalResult<WeeklyReportSpentTime>() { Data = r.FirstOrDefault() };
+            var spentTimes = ToSpentTimes(reports);
+            return new NormalResult<WeeklyReportSpentTime>() { Data = spentTimes.FirstOrDefault() };
         }
     }
 }

@@ -433,10 +433,8 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         [HttpPost("GetMonthlySpentTimeListGroupByProject")]
         public NormalResult<GetListDataResult<MonthlySpentTimeGroupByProject>> GetMonthlySpentTimeListGroupByProject(GetListDataArgs args)
         {
-            // This calls GetMonthlySpentTimeReport2, the project-grouped monthly report.
-            // GetMonthlySpentTimeReport, used below, groups by task.
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetMonthlySpentTimeReport2(args);
+            var result = _reportManager.GetMonthlySpentTimeGroupByProject(args);
             return result;
         }
 
@@ -448,10 +446,8 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         [HttpPost("GetMonthlySpentTimeDataTableGroupByProject")]
         public NormalResult<GetListDataResult> GetMonthlySpentTimeDataTableGroupByProject(GetListDataArgs args)
         {
-            // This shares GetMonthlySpentTimeReport2 with the typed list endpoint above. The two
-            // responses differ only in shape.
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetMonthlySpentTimeReport2(args);
+            var result = _reportManager.GetMonthlySpentTimeGroupByProject(args);
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             resultData.Data = result.Data.Data.ConvertToDataTable();
@@ -470,9 +466,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         public NormalResult<GetListDataResult> GetMonthlySpentTimeDataTableGroupByAllProject(GetListDataArgs args)
         {
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            // This calls GetMonthlySpentTimes, which sums across all projects. That sets it apart
-            // from GetMonthlySpentTimeReport2, which groups per project.
-            var result = _reportManager.GetMonthlySpentTimes(args);
+            var result = _reportManager.GetMonthlySpentTimeOfAllProjects(args);
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             resultData.Data = result.Data.Data.ConvertToDataTable();
@@ -574,9 +568,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         public NormalResult<GetListDataResult<MonthlySpentTimeGroupByTask>> GetMonthlySpentTimeListGroupByTask(GetListDataArgs args)
         {
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            // This calls GetMonthlySpentTimeReport, which groups months by task. The project
-            // grouping uses the method with the 2 suffix instead.
-            var result = _reportManager.GetMonthlySpentTimeReport(args);
+            var result = _reportManager.GetMonthlySpentTimeGroupByTask(args);
             return result;
         }
 
@@ -588,10 +580,8 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         [HttpPost("GetMonthlySpentTimeDataTableGroupByTask")]
         public NormalResult<GetListDataResult> GetMonthlySpentTimeDataTableGroupByTask(GetListDataArgs args)
         {
-            // This shares GetMonthlySpentTimeReport with the typed list endpoint for months
-            // grouped by task.
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetMonthlySpentTimeReport(args);
+            var result = _reportManager.GetMonthlySpentTimeGroupByTask(args);
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             resultData.Data = result.Data.Data.ConvertToDataTable();
@@ -609,9 +599,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         public NormalResult<GetListDataResult> GetMonthlySpentTimeDataTableGroupByAllTask(GetListDataArgs args)
         {
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            // This calls GetMonthlySpentTimes2, which sums across all tasks. GetMonthlySpentTimes,
-            // used for all projects, is a different method.
-            var result = _reportManager.GetMonthlySpentTimes2(args);
+            var result = _reportManager.GetMonthlySpentTimeOfAllTasks(args);
             var resultData = new GetListDataResult();
             resultData.PagingInfo = result.Data.PagingInfo;
             resultData.Data = result.Data.Data.ConvertToDataTable();
