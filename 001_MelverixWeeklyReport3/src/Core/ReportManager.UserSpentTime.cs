@@ -109,7 +109,7 @@ namespace Melverix.WeeklyReport3.Core
                 }
                 // Sum over an empty list gives 0, so a user with no task entries still gets a
                 // subtotal of 0.
-                item.UserSpentTime_Task_SpentTime = item.UserSpentTime_Task.Sum(a => (float)a.SpentTime);
+                item.UserSpentTime_Task_SpentTime = item.UserSpentTime_Task.Sum(a => a.SpentTime);
             }
 
             // 获取项目是查询条件
@@ -157,7 +157,7 @@ namespace Melverix.WeeklyReport3.Core
                     item.UserSpentTime_Project.Add(userSpentTime_Project);
                 }
                 // A user with no project entries gets 0 here.
-                item.UserSpentTime_Project_SpentTime = item.UserSpentTime_Project.Sum(a => (float)a.SpentTime);
+                item.UserSpentTime_Project_SpentTime = item.UserSpentTime_Project.Sum(a => a.SpentTime);
             }
 
             //员工时间数据总和处理

@@ -110,8 +110,8 @@ namespace Melverix.WeeklyReport3.Core
 
                 foreach (var item in entity.WeeklyReportItem_Task.ToList())
                 {
-                    var x = weeklyReport.WeeklyReportItem_Task.Where(c => c.Id == item.Id).FirstOrDefault();
-                    if (x == null)
+                    var posted = weeklyReport.WeeklyReportItem_Task.Where(c => c.Id == item.Id).FirstOrDefault();
+                    if (posted == null)
                         entity.WeeklyReportItem_Task.Remove(item);
                 }
 
@@ -150,8 +150,8 @@ namespace Melverix.WeeklyReport3.Core
 
                 foreach (var item in entity.WeeklyReportItem_Project.ToList())
                 {
-                    var x = weeklyReport.WeeklyReportItem_Project.Where(c => c.Id == item.Id).FirstOrDefault();
-                    if (x == null)
+                    var posted = weeklyReport.WeeklyReportItem_Project.Where(c => c.Id == item.Id).FirstOrDefault();
+                    if (posted == null)
                         entity.WeeklyReportItem_Project.Remove(item);
                 }
 

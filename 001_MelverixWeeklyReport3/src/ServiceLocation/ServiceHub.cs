@@ -15,16 +15,16 @@ namespace ServiceLocation
         /// <summary>
         /// Until this is set, the Get methods return null instead of throwing.
         /// </summary>
-        static IServiceProvider svcp;
+        static IServiceProvider serviceProvider;
 
         public static IServiceProvider GetServiceProvider()
         {
-            return svcp;
+            return serviceProvider;
         }
 
         public static void SetServiceProvider(IServiceProvider value)
         {
-            svcp = value;
+            serviceProvider = value;
         }
 
         static GlobalCachingService _cache;

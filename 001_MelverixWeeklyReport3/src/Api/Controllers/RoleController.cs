@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Mvc;
 using Melverix.WeeklyReport3.Infrastructure;
 using Melverix.WeeklyReport3.Models;
 using Melverix.WeeklyReport3.Models.Dto;
-using RoleService = Melverix.WeeklyReport3.Core.RoleManager;
 using Melverix.WeeklyReport3.Core;
 using Melverix.WeeklyReport3.ApiContract;
 using Melverix.WeeklyReport3.Api.Control;
@@ -21,7 +20,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
     public class RoleController : WeeklyReportControllerBase
     {
         readonly IMapper _mapper;
-        readonly RoleService _roleManager;
+        readonly RoleManager _roleManager;
 
         public RoleController(IMapper mapper, RoleManager roleManager)
         {

@@ -63,9 +63,9 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             html.Append("原型功能正确初始化");
             html.Append(System.Environment.NewLine);
 
-            var v3_settings = _domainManager.GetDomain(_domainId);
+            var domain = _domainManager.GetDomain(_domainId);
             //检测是否已经完成了原型初始化
-            if (v3_settings.Successful && v3_settings.Data != null)
+            if (domain.Successful && domain.Data != null)
             {
                 html.Append("具有默认本地域");
                 html.Append(System.Environment.NewLine);
@@ -83,8 +83,8 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         public string Setup()
         {
             //检测是否已经完成了原型初始化
-            var v3_settings = _domainManager.GetDomain(_domainId);
-            if (v3_settings.Successful && v3_settings.Data != null)
+            var domain = _domainManager.GetDomain(_domainId);
+            if (domain.Successful && domain.Data != null)
             {
                 return "已经完成初始化，无需要再次初始化";
             }

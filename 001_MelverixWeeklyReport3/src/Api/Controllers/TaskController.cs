@@ -8,7 +8,6 @@ using Melverix.WeeklyReport3.Infrastructure;
 using Microsoft.AspNetCore.Authorization;
 using Melverix.WeeklyReport3.Models;
 using Melverix.WeeklyReport3.Models.Dto;
-using TaskService = Melverix.WeeklyReport3.Core.TaskManager;
 using Melverix.WeeklyReport3.Core;
 using Melverix.WeeklyReport3.ApiContract;
 using Melverix.WeeklyReport3.Api.Control;
@@ -23,7 +22,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
     public class TaskController : WeeklyReportControllerBase
     {
         readonly IMapper _mapper;
-        readonly TaskService _taskManager;
+        readonly TaskManager _taskManager;
 
         public TaskController(IMapper mapper, TaskManager taskManager)
         {

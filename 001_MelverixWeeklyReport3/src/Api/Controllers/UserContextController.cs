@@ -8,7 +8,6 @@ using Melverix.WeeklyReport3.Core;
 using Melverix.WeeklyReport3.Infrastructure;
 using Melverix.WeeklyReport3.Models.Dto;
 using System;
-using NormalResult = Melverix.WeeklyReport3.ApiContract.NormalResult;
 
 namespace Melverix.WeeklyReport3.Api.Controllers
 {
