@@ -308,7 +308,7 @@ namespace Melverix.WeeklyReport3.Core
                         child.Children = child.Children.Where(c => removed == true || !c.Removed).OrderBy(c => c.NumericalOrder).ToList();
                         foreach (var grandChild in child.Children)
                         {
-                            ReturnChildData(_dbContext, grandChild, removed);
+                            SortAndFilterChildren(_dbContext, grandChild, removed);
                         }
                     }
                 }
@@ -320,7 +320,7 @@ namespace Melverix.WeeklyReport3.Core
             };
         }
 
-        private void ReturnChildData(Entities _dbContext, Organization organization, bool? removed)
+        private void SortAndFilterChildren(Entities _dbContext, Organization organization, bool? removed)
         {
             // A null Children ends the recursion at this node; an empty list ends it through the
             // loop below.
@@ -339,7 +339,7 @@ namespace Melverix.WeeklyReport3.Core
             organization.Children = query.ToList();
             foreach (var child in organization.Children)
             {
-                ReturnChildData(_dbContext, child, removed);
+                SortAndFilterChildren(_dbContext, child, removed);
             }
         }
     }

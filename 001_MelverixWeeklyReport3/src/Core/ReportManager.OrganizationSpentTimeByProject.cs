@@ -105,8 +105,7 @@ namespace Melverix.WeeklyReport3.Core {
             var count = organizationGroups.Count();
             resultData.PagingInfo.UpdateTotalCount(count);
             resultData.Data = organizationSpentTimes;
-            var result = new NormalResult<GetListDataResult<OrganizationSpentTimeGroupByProject>> { Data = resultData };
-            return result;
+            return new NormalResult<GetListDataResult<OrganizationSpentTimeGroupByProject>> { Data = resultData };
         }
     }
 

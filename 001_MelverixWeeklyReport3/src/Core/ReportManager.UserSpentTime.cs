@@ -174,11 +174,10 @@ namespace Melverix.WeeklyReport3.Core
             // report rows.
             listResult.PagingInfo = userResult.Data.PagingInfo;
 
-            NormalResult<GetListDataResult<UserSpentTime>> result = new NormalResult<GetListDataResult<UserSpentTime>>()
+            return new NormalResult<GetListDataResult<UserSpentTime>>()
             {
                 Data = listResult,
             };
-            return result;
         }
         #endregion
     }

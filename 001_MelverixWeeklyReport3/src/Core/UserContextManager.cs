@@ -33,8 +33,7 @@ namespace Melverix.WeeklyReport3.Core
                 return new NormalResult<UserContext>("用户名或密码不正确");
             }
             args.Password = args.Password.ToUpper();
-            User user = null;
-                user = _entities.User.FirstOrDefault(p => p.Account == args.Account && p.Password == args.Password);
+            User user = _entities.User.FirstOrDefault(p => p.Account == args.Account && p.Password == args.Password);
           
             if (user == null)
             {
@@ -46,14 +45,14 @@ namespace Melverix.WeeklyReport3.Core
                 Token = Guid.NewGuid().ToString(),
             };
             userCtx.User = _mapper.Map<User, UserOutDto>(user);
-            var res = new NormalResult<UserContext>();
-            res.Data = userCtx;
-            var mco = new MemoryCacheEntryOptions();
+            var result = new NormalResult<UserContext>();
+            result.Data = userCtx;
+            var cacheOptions = new MemoryCacheEntryOptions();
             //滑动过期
-            mco.SetSlidingExpiration(TimeSpan.FromMinutes(30));
+            cacheOptions.SetSlidingExpiration(TimeSpan.FromMinutes(30));
             //登陆认证
-            _cache.Set(userCtx.Token, userCtx, mco);
-            return res;
+            _cache.Set(userCtx.Token, userCtx, cacheOptions);
+            return result;
         }
         internal void RemoveSession(string token)
         {
@@ -63,8 +62,7 @@ namespace Melverix.WeeklyReport3.Core
         }
         internal UserContext GetSession(string token)
         {
-            var userCtx =_cache.Get<UserContext>(token);
-            return userCtx;
+            return _cache.Get<UserContext>(token);
         }
     }
 }

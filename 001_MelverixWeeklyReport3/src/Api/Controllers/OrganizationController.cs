@@ -79,12 +79,12 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             var result = _organizationManager.GetOrganizationList(args);
             if (result.Successful)
             {
-                var rt = new GetListDataResult<OrganizationOutDto>();
+                var resultData = new GetListDataResult<OrganizationOutDto>();
 
-                rt.PagingInfo = result.Data.PagingInfo;
+                resultData.PagingInfo = result.Data.PagingInfo;
 
-                rt.Data = _mapper.Map<List<Organization>, List<OrganizationOutDto>>(result.Data.Data);
-                return new NormalResult<GetListDataResult<OrganizationOutDto>>() { Data = rt };
+                resultData.Data = _mapper.Map<List<Organization>, List<OrganizationOutDto>>(result.Data.Data);
+                return new NormalResult<GetListDataResult<OrganizationOutDto>>() { Data = resultData };
             }
             else
             {

@@ -87,12 +87,12 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             var result = _projectManager.GetProjectList(args);
             if (result.Successful)
             {
-                var rt = new GetListDataResult<ProjectOutDto>();
+                var resultData = new GetListDataResult<ProjectOutDto>();
 
-                rt.PagingInfo = result.Data.PagingInfo;
+                resultData.PagingInfo = result.Data.PagingInfo;
 
-                rt.Data = _mapper.Map<List<Project>, List<ProjectOutDto>>(result.Data.Data);
-                return new NormalResult<GetListDataResult<ProjectOutDto>>() { Data = rt };
+                resultData.Data = _mapper.Map<List<Project>, List<ProjectOutDto>>(result.Data.Data);
+                return new NormalResult<GetListDataResult<ProjectOutDto>>() { Data = resultData };
             }
             else
             {

@@ -45,8 +45,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         [HttpPost("GetWeeklyReportSpentTimeByUser")]
         public NormalResult<WeeklyReportSpentTime> GetWeeklyReportSpentTimeByUser(GetWeeklyReportByUserArgs args)
         {
-            var result = _reportManager.GetWeeklyReportSpentTime(args);
-            return result;
+            return _reportManager.GetWeeklyReportSpentTime(args);
         }
 
         /// <summary>
@@ -57,8 +56,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         [HttpPost("GetWeeklyReportSpentTimeListGroupByUserAndWeek")]
         public NormalResult<GetListDataResult<WeeklyReportSpentTimeGroupByUserAndWeek>> GetWeeklyReportSpentTimeListGroupByUserAndWeek(GetListDataArgs args)
         {
-            var result = _reportManager.GetSpentTimeByUserAndWeek(args);
-            return result;
+            return _reportManager.GetSpentTimeByUserAndWeek(args);
         }
 
         /// <summary>
@@ -154,8 +152,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             // ParametersContainer is used directly here, not wrapped in GetListDataArgs. The
             // domain goes into the container itself, and the response has no paging info.
             args.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetUserReport(args);
-            return result;
+            return _reportManager.GetUserReport(args);
         }
 
         #endregion
@@ -173,8 +170,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             // This is scoped to the caller's domain in the same way as the other per-user
             // statistics. The manager receives the domain together with the caller's filters.
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetSpentTimeGroupByUser(args);
-            return result;
+            return _reportManager.GetSpentTimeGroupByUser(args);
         }
 
         /// <summary>
@@ -265,8 +261,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         {
             // The project report is limited to the caller's domain through this parameter.
             args.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetProjectReport(args);
-            return result;
+            return _reportManager.GetProjectReport(args);
         }
 
         /// <summary>
@@ -280,8 +275,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             // The same manager call backs both the typed list and the table endpoint for project
             // spent time.
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetProjectSpentTimes(args);
-            return result;
+            return _reportManager.GetProjectSpentTimes(args);
         }
 
         /// <summary>
@@ -363,8 +357,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         public NormalResult<GetListDataResult<UserSpentTimeGroupByProject>> GetUserSpentTimeListGroupByProject(GetListDataArgs args)
         {
             // The caller's arguments are passed to the manager exactly as received.
-            var result = _reportManager.GetUserSpentTimeByProject(args);
-            return result;
+            return _reportManager.GetUserSpentTimeByProject(args);
         }
 
         /// <summary>
@@ -399,8 +392,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         {
             // The caller's arguments are passed to the manager exactly as received, for the
             // per-organization project totals.
-            var result = _reportManager.GetOrganizationSpentTime(args);
-            return result;
+            return _reportManager.GetOrganizationSpentTime(args);
         }
 
         /// <summary>
@@ -434,8 +426,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         public NormalResult<GetListDataResult<MonthlySpentTimeGroupByProject>> GetMonthlySpentTimeListGroupByProject(GetListDataArgs args)
         {
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetMonthlySpentTimeGroupByProject(args);
-            return result;
+            return _reportManager.GetMonthlySpentTimeGroupByProject(args);
         }
 
         /// <summary>
@@ -491,8 +482,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             // Task statistics are limited to the caller's domain in the same way as project
             // statistics.
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetTaskSpentTimeReport(args);
-            return result;
+            return _reportManager.GetTaskSpentTimeReport(args);
         }
 
         /// <summary>
@@ -530,8 +520,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             // The task report takes the container directly and returns a single TaskReportData
             // object rather than a paged list.
             args.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetTaskReport(args);
-            return result;
+            return _reportManager.GetTaskReport(args);
         }
 
         /// <summary>
@@ -568,8 +557,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         public NormalResult<GetListDataResult<MonthlySpentTimeGroupByTask>> GetMonthlySpentTimeListGroupByTask(GetListDataArgs args)
         {
             args.Parameters.Add("@DomainId", UserContext.User.DomainId);
-            var result = _reportManager.GetMonthlySpentTimeGroupByTask(args);
-            return result;
+            return _reportManager.GetMonthlySpentTimeGroupByTask(args);
         }
 
         /// <summary>

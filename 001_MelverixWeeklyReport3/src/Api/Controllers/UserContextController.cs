@@ -96,8 +96,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         [AllowAnonymous]
         public NormalResult<ResetPasswordResult> ResetPassword(ResetPasswordArgs args)
         {
-            NormalResult<ResetPasswordResult> results = _userManager.ResetPassword(args);
-            return results;
+            return _userManager.ResetPassword(args);
         }
     }
 }

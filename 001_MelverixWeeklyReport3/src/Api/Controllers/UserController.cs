@@ -54,8 +54,7 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         [AllowAnonymous]
         public NormalResult<string> GetAccountByCellphone(string cellphone)
         {
-            NormalResult<string> result = _userManager.GetAccountInfosByCellphone(cellphone);
-            return result;
+            return _userManager.GetAccountInfosByCellphone(cellphone);
         }
 
         /// <summary>
