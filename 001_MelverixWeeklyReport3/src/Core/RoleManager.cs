@@ -57,7 +57,7 @@ namespace Melverix.WeeklyReport3.Core
         /// </summary>
         /// <param name="role">数据实体</param>
         /// <returns>结果</returns>
-        internal NormalResult<Guid> Add(Role role)
+        internal NormalResult<Guid> AddRoleWithAuthorizations(Role role)
         {
             // The id is always generated here, so any id the caller set is overwritten.
             role.Id = Guid.NewGuid();
@@ -101,7 +101,8 @@ namespace Melverix.WeeklyReport3.Core
         /// <returns>结果</returns>
         internal NormalResult<Guid> AddRole(Role role)
         {
-            // Unlike Add, child authorizations are not given ids, domain or role id here.
+            // Unlike AddRoleWithAuthorizations, child authorizations are not given ids, domain or
+            // role id here.
             role.Id = Guid.NewGuid();
 
             #region 检查是否虚拟域重复
