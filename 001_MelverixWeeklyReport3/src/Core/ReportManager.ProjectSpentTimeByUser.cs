@@ -128,10 +128,10 @@ namespace Melverix.WeeklyReport3.Core
             // Both sides are loaded into memory before the join, so every matching report item in
             // the domain and range is read, not just those for the current page's projects.
             var userGroups = from t in userItemQuery.ToList()
-                            join p in projectList.ToList()
-                            on t.ProjectId equals p.Id
-                            group t by new { t.WeeklyReport.UserId, t.WeeklyReport.User.Name, t.ProjectId } into tg
-                            select new { tg.Key.UserId, UserName = tg.Key.Name, tg.Key.ProjectId, SpentTime = tg.Sum(t => t.SpentTime.Value) };
+                             join p in projectList.ToList()
+                             on t.ProjectId equals p.Id
+                             group t by new { t.WeeklyReport.UserId, t.WeeklyReport.User.Name, t.ProjectId } into tg
+                             select new { tg.Key.UserId, UserName = tg.Key.Name, tg.Key.ProjectId, SpentTime = tg.Sum(t => t.SpentTime.Value) };
             var userSpentTimes = userGroups.ToList();
             foreach (var model in resultList)
             {

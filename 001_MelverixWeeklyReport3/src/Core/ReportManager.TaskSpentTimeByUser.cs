@@ -31,8 +31,8 @@ namespace Melverix.WeeklyReport3.Core
                 organizationId = (Guid?) null,
                 organizationIdPath = (string) null,
             };
-            // Anonymous types are immutable, so each optional filter rebuilds filter with every other
-            // field carried over unchanged.
+            // Anonymous types are immutable, so each optional filter rebuilds filter with every
+            // other field carried over unchanged.
             if (!args.Parameters.IsNullOrEmpty("startDate"))
             {
                 var startDateString = args.Parameters.GetValue("startDate");

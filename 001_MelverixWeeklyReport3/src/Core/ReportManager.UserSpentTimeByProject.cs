@@ -84,8 +84,8 @@ namespace Melverix.WeeklyReport3.Core
                  }).ToList();
 
 
-            // userPage is still a query, so this loop runs it again against the database, apart from
-            // the join above.
+            // userPage is still a query, so this loop runs it again against the database, apart
+            // from the join above.
             List<UserSpentTimeGroupByProject> userSpentTimes = new List<UserSpentTimeGroupByProject>();
 
             foreach (var o in userPage)
@@ -101,7 +101,8 @@ namespace Melverix.WeeklyReport3.Core
             }
 
 
-            // taskSpentTimes is already in memory, so this matching per pair adds no database round trips.
+            // taskSpentTimes is already in memory, so this matching per pair adds no database round
+            // trips.
             foreach (var item in userSpentTimes)
             {
                 item.Task = taskSpentTimes.Where(m => m.UserId == item.UserId
