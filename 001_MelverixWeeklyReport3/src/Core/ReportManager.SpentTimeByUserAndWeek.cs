@@ -78,8 +78,9 @@ namespace Melverix.WeeklyReport3.Core
             }
 
             // Ordering by Monday before grouping keeps each user's rows in week order and fixes
-            // the order users first appear in, which the paging depends on.
-            var reports = query.OrderBy(e => e.Monday).ToList();
+            // the order users first appear in, which the paging depends on; users who share a
+            // first Monday follow in user id order, so every page request sees the same order.
+            var reports = query.OrderBy(e => e.Monday).ThenBy(e => e.UserId).ToList();
             var spentTimes = ToSpentTimes(reports);
 
             var userIds = spentTimes.GroupBy(e => e.UserId).Select(e => e.Key).ToList();

@@ -104,9 +104,9 @@ namespace Melverix.WeeklyReport3.Core
                 queryable = queryable.Where(t => t.Year < endYear || t.Month <= endMonth);
             }
 
-            // The list is sorted by Monday, so people come out in the order of their first entry
-            // in this list, and that order fixes which people land on each page.
-            var weeklyReports = queryable.OrderBy(wr => wr.Monday).ToList();
+            // The list is sorted by Monday, then by user id, so people come out in the order of
+            // their first entry in this list, and that order fixes which people land on each page.
+            var weeklyReports = queryable.OrderBy(wr => wr.Monday).ThenBy(wr => wr.UserId).ToList();
 
             var weeklyReportSpentTimes = ToSpentTimes(weeklyReports);
 
