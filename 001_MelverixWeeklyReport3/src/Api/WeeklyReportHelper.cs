@@ -379,12 +379,12 @@ namespace Melverix.WeeklyReport3.Api
 
             foreach (var item in list)
             {
-                foreach (var task in item.UserItemList)
+                foreach (var user in item.UserItemList)
                 {
-                    var userName = task.UserName + "业务用时";
+                    var userName = user.UserName + "业务用时";
                     // The user id is appended after the name so that users with the same name get
                     // separate columns. Example: name "A" with id 5 gives "A业务用时5".
-                    var columnName = userName + task.UserId.ToString();
+                    var columnName = userName + user.UserId.ToString();
                     if (!dataTable.Columns.Contains(columnName))
                     {
                         dataTable.Columns.Add(columnName);
@@ -404,11 +404,11 @@ namespace Melverix.WeeklyReport3.Api
                 dataRow["项目编号"] = item.ProjectNumber;
                 dataRow["SpentTime"] = item.SpentTime;
 
-                foreach (var task in item.UserItemList)
+                foreach (var user in item.UserItemList)
                 {
-                    var userName = task.UserName + "业务用时";
-                    string columnName = userName + task.UserId.ToString();
-                    dataRow[columnName] = task.SpentTime;
+                    var userName = user.UserName + "业务用时";
+                    string columnName = userName + user.UserId.ToString();
+                    dataRow[columnName] = user.SpentTime;
                 }
 
 
@@ -435,12 +435,12 @@ namespace Melverix.WeeklyReport3.Api
 
             foreach (var item in list)
             {
-                foreach (var task in item.UserItemList)
+                foreach (var user in item.UserItemList)
                 {
-                    var userName = task.UserName + "耗时:";
+                    var userName = user.UserName + "耗时:";
                     // Columns are keyed by name plus id as in the project table, with a different
                     // suffix. Users repeated within one task overwrite each other's cell.
-                    var columnName = userName + task.UserId.ToString();
+                    var columnName = userName + user.UserId.ToString();
                     if (!dataTable.Columns.Contains(columnName))
                     {
                         dataTable.Columns.Add(columnName);
@@ -459,11 +459,11 @@ namespace Melverix.WeeklyReport3.Api
                 dataRow["任务名称"] = item.TaskName;
                 dataRow["SpentTime"] = item.SpentTime;
 
-                foreach (var task in item.UserItemList)
+                foreach (var user in item.UserItemList)
                 {
-                    var userName = task.UserName + "耗时:";
-                    string columnName = userName + task.UserId.ToString();
-                    dataRow[columnName] = task.SpentTime;
+                    var userName = user.UserName + "耗时:";
+                    string columnName = userName + user.UserId.ToString();
+                    dataRow[columnName] = user.SpentTime;
                 }
 
 
@@ -623,10 +623,10 @@ namespace Melverix.WeeklyReport3.Api
                     dataRow["项目编号"] = item.ProjectSerialNumber;
                     dataRow["总用时(小时)"] = item.SpentTime;
 
-                    foreach (var task in item.MonthList)
+                    foreach (var month in item.MonthList)
                     {
-                        string columnName = task.Year.ToString() + "年" + task.Month.ToString() + "月";
-                        dataRow[columnName] = task.SpentTime;
+                        string columnName = month.Year.ToString() + "年" + month.Month.ToString() + "月";
+                        dataRow[columnName] = month.SpentTime;
                     }
 
 
@@ -719,14 +719,14 @@ namespace Melverix.WeeklyReport3.Api
                     dataRow["任务名称"] = item.TaskName;
                     dataRow["总用时(小时)"] = item.SpentTime;
 
-                    foreach (var task in item.MonthList)
+                    foreach (var month in item.MonthList)
                     {
-                        string columnName = task.Year.ToString() + "年" + task.Month.ToString() + "月";
+                        string columnName = month.Year.ToString() + "年" + month.Month.ToString() + "月";
                         // This check lets a task carry months outside the first task's set without
                         // throwing; those values are dropped.
                         if (dataTable.Columns.Contains(columnName))
                         {
-                            dataRow[columnName] = task.SpentTime;
+                            dataRow[columnName] = month.SpentTime;
                         }
 
                     }

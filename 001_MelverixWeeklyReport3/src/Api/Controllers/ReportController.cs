@@ -28,11 +28,11 @@ namespace Melverix.WeeklyReport3.Api.Controllers
         /// 构造方法
         /// </summary>
         /// <param name="mapper"></param>
-        /// <param name="weeklyReportManager"></param>
-        public ReportController(IMapper mapper, ReportManager weeklyReportManager)
+        /// <param name="reportManager"></param>
+        public ReportController(IMapper mapper, ReportManager reportManager)
         {
             _mapper = mapper;
-            _reportManager = weeklyReportManager;
+            _reportManager = reportManager;
         }
 
         #region 按人统计周报

@@ -55,12 +55,12 @@ namespace Melverix.WeeklyReport3.Api.Controllers
             var user = _mapper.Map<UserOutDto>(userResult.Data);
             _cachingService.Set(user.Id.ToString(), user, TimeSpan.FromHours(1));
 
-            var rootOrganizationUserTask = _organizationManager.GetOrganizationByDomainAsync(user.DomainId);
-            var settingsUserTask = _domainManager.GetSettingsAsync(user.DomainId);
+            var rootOrganizationTask = _organizationManager.GetOrganizationByDomainAsync(user.DomainId);
+            var settingsTask = _domainManager.GetSettingsAsync(user.DomainId);
 
-            await System.Threading.Tasks.Task.WhenAll(rootOrganizationUserTask, settingsUserTask);
-            var rootOrganization = _mapper.Map<OrganizationOutDto>(rootOrganizationUserTask.Result.Data);
-            var settings = _mapper.Map<SettingsDto>(settingsUserTask.Result.Data);
+            await System.Threading.Tasks.Task.WhenAll(rootOrganizationTask, settingsTask);
+            var rootOrganization = _mapper.Map<OrganizationOutDto>(rootOrganizationTask.Result.Data);
+            var settings = _mapper.Map<SettingsDto>(settingsTask.Result.Data);
 
             return new NormalResult<UserLoginResult>()
             {
