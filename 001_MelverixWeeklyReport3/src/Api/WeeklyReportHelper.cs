@@ -309,7 +309,6 @@ namespace Melverix.WeeklyReport3.Api
             foreach (var item in list)
             {
                 var dataRowList = new List<DataRow>();
-                var maxCount = 0;
                 // Row i of this user holds the i-th task of every date. Example: 2 tasks on Monday
                 // and 3 on Tuesday give 3 rows, and the third row has an empty Monday pair. New
                 // rows are created only when a date has more tasks than any date before it.
@@ -343,7 +342,7 @@ namespace Melverix.WeeklyReport3.Api
 
                 // This adds a row holding only the user id and name. It happens only when the user
                 // has no dates or no tasks, so no task row was made.
-                if (maxCount == dataRowList.Count)
+                if (dataRowList.Count == 0)
                 {
                     var dataRow = dataTable.NewRow();
                     dataRow["用户Id"] = item.UserId;

@@ -79,7 +79,6 @@ namespace Melverix.WeeklyReport3.Core
         /// <returns></returns>
         internal NormalResult<List<Dictionary>> GetDictionariesByKeys(Guid domainId, List<string> keyList)
         {
-            var data = new List<Dictionary>();
             var dataQuery = _entities.Dictionary.Where(o => o.DomainId == domainId).Include(o => o.DictionaryItem).AsNoTracking();
             if (keyList != null && keyList.Count > 0)
             {

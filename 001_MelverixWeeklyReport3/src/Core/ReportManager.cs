@@ -39,7 +39,6 @@ namespace Melverix.WeeklyReport3.Core
         /// </summary>
         internal NormalResult<WeeklyReportSpentTime> GetWeeklyReportSpentTime(GetWeeklyReportByUserArgs args)
         {
-            List<Models.WeeklyReport> reports;
             //包含连接的机构表
             var query = dbContext.WeeklyReport.Include(p => p.Organization)
                 //包含连接的用户表
@@ -53,9 +52,7 @@ namespace Melverix.WeeklyReport3.Core
                 //筛选用户id和年份
                 .Where(p => p.UserId == args.UserId && p.Year == args.Year && p.WeekOfYear == args.WeekOfYear);
 
-            reports = query.ToList();
-
-            var spentTimes = ToSpentTimes(reports);
+            var spentTimes = ToSpentTimes(query.ToList());
             return new NormalResult<WeeklyReportSpentTime>() { Data = spentTimes.FirstOrDefault() };
         }
     }

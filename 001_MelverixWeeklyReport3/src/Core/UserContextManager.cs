@@ -45,14 +45,12 @@ namespace Melverix.WeeklyReport3.Core
                 Token = Guid.NewGuid().ToString(),
             };
             userCtx.User = _mapper.Map<User, UserOutDto>(user);
-            var result = new NormalResult<UserContext>();
-            result.Data = userCtx;
             var cacheOptions = new MemoryCacheEntryOptions();
             //滑动过期
             cacheOptions.SetSlidingExpiration(TimeSpan.FromMinutes(30));
             //登陆认证
             _cache.Set(userCtx.Token, userCtx, cacheOptions);
-            return result;
+            return new NormalResult<UserContext> { Data = userCtx };
         }
         internal void RemoveSession(string token)
         {

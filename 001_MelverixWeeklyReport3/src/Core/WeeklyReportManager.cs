@@ -173,7 +173,6 @@ namespace Melverix.WeeklyReport3.Core
 
         internal NormalResult DeleteWeeklyReport(Guid id)
         {
-            var result = new NormalResult();
             var entity = _entities.WeeklyReport.FirstOrDefault(c => c.Id == id);
             if (entity != null)
             {
@@ -181,7 +180,7 @@ namespace Melverix.WeeklyReport3.Core
                 _entities.SaveChanges();
             }
 
-            return result;
+            return new NormalResult();
         }
 
         internal NormalResult<WeeklyReport> GetWeeklyReportByUser(GetWeeklyReportByUserArgs args)
