@@ -89,13 +89,13 @@ namespace Melverix.WeeklyReport3.Core
             // The span comes from the earliest and latest month found across all projects on this
             // page, not from the requested range, so every project gets the same run of months; a
             // span from 2023-11 to 2024-02 gives four months for each project.
-            int startTime_Year = 0,startTime_Month=0,endTime_Year=0,endTime_Month=0; 
+            int minYear = 0,minMonth=0,maxYear=0,maxMonth=0; 
             if (dateResults.Count > 0)
             {
-                startTime_Year= dateResults[0].Year;
-                startTime_Month = dateResults[0].Month;
-                endTime_Year = dateResults[dateResults.Count - 1].Year;
-                endTime_Month = dateResults[dateResults.Count - 1].Month;
+                minYear= dateResults[0].Year;
+                minMonth = dateResults[0].Month;
+                maxYear = dateResults[dateResults.Count - 1].Year;
+                maxMonth = dateResults[dateResults.Count - 1].Month;
             }
 
             List<MonthlySpentTimeGroupByProject> spentTimes = new List<MonthlySpentTimeGroupByProject>();
@@ -130,12 +130,12 @@ namespace Melverix.WeeklyReport3.Core
                 // months are added.
                 if(dateResults.Count > 0)
                 {
-                    for (int i = startTime_Year; i <= endTime_Year; i++)
+                    for (int i = minYear; i <= maxYear; i++)
                     {
                         // Only the first and last years are cut to the span's months; a year in
                         // between runs from month 1 to 12.
-                        int firstMonth = i == startTime_Year ? startTime_Month : 1;
-                        int lastMonth = i == endTime_Year ? endTime_Month : 12;
+                        int firstMonth = i == minYear ? minMonth : 1;
+                        int lastMonth = i == maxYear ? maxMonth : 12;
                         for(int j = firstMonth; j <= lastMonth; j++)
                         {
                             if(!item.MonthList.Any(a => a.Year == i && a.Month == j))

@@ -29,16 +29,16 @@ namespace Melverix.WeeklyReport3.Core
             DateTime? startDate = null;
             if (!args.Parameters.IsNullOrEmpty("startDate"))
             {
-                var tmpValue = args.Parameters.GetValue("startDate");
-                startDate = DateTime.Parse(tmpValue);
+                var startDateString = args.Parameters.GetValue("startDate");
+                startDate = DateTime.Parse(startDateString);
             }
             DateTime? endDate = null;
             if (!args.Parameters.IsNullOrEmpty("endDate"))
             {
-                var tmpValue = args.Parameters.GetValue("endDate");
+                var endDateString = args.Parameters.GetValue("endDate");
                 // The end date is widened to the last second of that day so reports dated on the
                 // end day itself are included; e.g. "2020-03-08" becomes 2020-03-08 23:59:59.
-                endDate = DateTime.Parse(tmpValue + " 23:59:59");
+                endDate = DateTime.Parse(endDateString + " 23:59:59");
             }
             Guid? organizationId = null;
 
